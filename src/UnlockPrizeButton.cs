@@ -1,0 +1,38 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// Shows the prize text and sets interactable from _enable each frame.
+/// </summary>
+[RequireComponent(typeof(Button))]
+public class UnlockPrizeButton : MonoBehaviour {
+    public Text myText;
+    Button _myButton;
+    /// <summary>
+    /// Never assigned here, so it stays false: text refreshes every frame and the button stays off.
+    /// </summary>
+    bool _enable;
+
+    #region setup
+    void Awake() {
+        if(myText == null || !GetComponent<Button>()) {
+            Debug.LogError("[Unlock Prize Button] button needs text and button reference");
+            gameObject.SetActive(false);
+            return;
+        }
+        _myButton = GetComponent<Button>();
+        SetText();
+    }
+    #endregion
+
+    void Update() {
+        if (!_enable) {
+            SetText();
+        }
+        _myButton.interactable = _enable;
+    }
+
+    void SetText() {
+        myText.text = GachaMachine.PrizeButtonText();
+    }
+}
