@@ -1,4 +1,3 @@
-using Points2;
 using System.Collections;
 using UnityEngine;
 

@@ -61,7 +61,7 @@ public abstract class EnemyShooterBase : MonoBehaviour, IGizmosDrawable {
 
 
 		// Flip images on right side
-		if (PointSetter.howToFlipOnRight == LocalPointSetter.SideFlipper.Flip && PointSetter.MySide == Direction.Right) {
+		if (PointSetter.howToFlipOnRight == LocalPointSetter.SideFlip.FlipRenderer && PointSetter.MySide == Direction.Right) {
 			SpriteRenderer sprit = enemy.GetComponent<SpriteRenderer>();
 			if (sprit) {
 				// Toggled rather than set, so a prefab already flipped ends up unflipped.

@@ -33,29 +33,6 @@ public enum GameState
 }
 
 /// <summary>
-/// Numbering is implicit. Inserting a member anywhere but the end shifts every later value.
-/// </summary>
-public enum OfferPanelTypes
-{
-	None,
-	EarnClams,
-	FreeGift,
-	SpinWheel,
-	RateUs,
-	AskNotifications,
-	DoubleClams,
-	TryTheme,
-	Welcome,
-	SpinWheelSpecial,
-	SpinWheelReminder,
-	FreeGiftReminder,
-	AdForSpecialOverride,
-	FreeGiftFirst,
-	UpsellWorldBuy,
-	UpsellRobberBuy
-}
-
-/// <summary>
 /// The values are explicit and unordered. Moving members keeps the numbers, but editing a value
 /// changes what any cast int means.
 /// </summary>

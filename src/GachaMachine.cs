@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using Prime31.Utils;
 using System.Linq;
 
 /// <summary>
@@ -122,7 +121,7 @@ public class GachaMachine : MonoBehaviour
         }
 
         UpdateSceneForPlayer.Instance.setAllCoralsVisible(false);
-        CharacterStore.MakeStore(HUD_Manager.Instance.OverPanelParent);
+        CharacterStore.MakeStore(HUD_Manager.Instance.OverPanelParent, null, null, true);
     }
 
     void Awake()

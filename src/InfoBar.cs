@@ -62,9 +62,18 @@ public class InfoBar : MonoBehaviour
         labelText.PopulateText( locale );
     }
 
+    /// <summary>
+    /// The context comes as name/value pairs ("time", seconds); the values fill the label's
+    /// placeholders in order, numbers shown whole.
+    /// </summary>
     public void UpdateLabel( string locale, params object[] context )
     {
-
+        string[] values = new string[context.Length / 2];
+        for( int i = 0; i < values.Length; i++ )
+        {
+            values[i] = string.Format( "{0:0}", context[i * 2 + 1] );
+        }
+        labelText.PopulateText( locale, values );
     }
 
 

@@ -86,7 +86,7 @@ public class LevelManager : MonoBehaviour
         GameObject pgo = Instantiate(player_Prefab, position, Quaternion.identity) as GameObject;
         // The character asset configures the fresh instance before the PlayerController is fetched
         // from it.
-        asset.SetupPlayerObject(pgo);
+        asset.SetupPlayerObject(pgo, false);
 
         PlayerController pc = pgo.GetComponent<PlayerController>();
 

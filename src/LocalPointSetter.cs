@@ -31,9 +31,9 @@ public class LocalPointSetter : MonoBehaviour {
 
 	private float _myHorizontal;
 
-	[Header("Side controls")]
-
 	public enum SideFlip {FlipRenderer, FlipScale, None};
+
+	[Header("Side controls")]
 
 	public SideFlip howToFlipOnRight = SideFlip.None;
 

@@ -1,12 +1,8 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System.Collections;
-using MergeSweep;
-using Firebase.Analytics;
 using System;
 using System.Collections.Generic;
-using Prime31.ZestKit;
-using Stores;
 
 /// <summary>
 /// One end-of-round offer panel. It slides in from off-screen left, plays its intro animation, and

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Firebase.Analytics;
 using System;
 using System.Collections.Generic;
-using MergeSweep;
 
 /// <summary>
 /// These values are saved as ints in lastSpecialOffer and lastDefaultOffer, so reordering them

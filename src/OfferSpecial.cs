@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
-using MergeSweep;
 
 /// <summary>
 /// For Special offers, where we don't want them to

@@ -591,7 +591,7 @@ public class ScrollManager : MonoBehaviour
             bool done = false;
             foreach (Transform child in SectionsHolderTransform)
             {
-                Section section = child.gameObject.GetComponent<Section>();
+                OldSectionController section = child.gameObject.GetComponent<OldSectionController>();
                 if (section != null)
                 {
                     if (!done)
@@ -601,7 +601,7 @@ public class ScrollManager : MonoBehaviour
                         section.MyBorder.baseMaterial.mainTexture = texture; 
                         done = true;
                     }
-                    section.MyBorder.SetMaterialToSize(true);
+                    section.MyBorder.SetMaterialToSize();
                 }
                 else
                 {

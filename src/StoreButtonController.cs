@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Events;
-using Stores;
 
 public class StoreButtonController : MonoBehaviour 
 {
@@ -143,7 +142,7 @@ public class StoreButtonController : MonoBehaviour
 		Purchaser.inst.BuyProduct(m_currentlyDisplayed.myCharacter.storePurchaseID, PurchaseComplete);
 	}
 
-	void PurchaseComplete(Stores.IAPResults results, string itemID)
+	void PurchaseComplete(IAPResults results, string itemID)
 	{
 		// Hidden before branching, so every result, including cancel, clears the wait overlay.
 		pleaseWait.SetActive (false);

@@ -68,7 +68,7 @@ public class Tutorial : MonoBehaviour {
         // Waits at least minTimebeforeStart, so a touch still held from the menu does not end the
         // tutorial at once.
         yield return new WaitForSeconds(minTimebeforeStart);
-        while (InputHandler.GetInput() == InputHandler.TouchType.None) {
+        while (InputHandler.GetInput() == Direction.None) {
             yield return null;
         }
 

@@ -1,0 +1,28 @@
+// Stand-in for Unity Analytics: nothing is sent; each custom event is logged and kept in Analytics.Events.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+
+namespace UnityEngine.Analytics
+{
+    public static class Analytics
+    {
+        // Every custom event, as logged after "[Analytics] ".
+        public static readonly List<string> Events = new List<string>();
+
+        public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
+        {
+            List<string> pairs = new List<string>();
+            if (eventData != null)
+            {
+                foreach (KeyValuePair<string, object> pair in eventData)
+                {
+                    pairs.Add(pair.Key + "=" + Convert.ToString(pair.Value, CultureInfo.InvariantCulture));
+                }
+            }
+            string line = customEventName + " {" + string.Join(", ", pairs) + "}";
+            Events.Add(line);
+            Debug.Log("[Analytics] " + line);
+        }
+    }
+}

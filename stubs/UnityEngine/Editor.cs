@@ -1,0 +1,67 @@
+// Stand-in for the Unity engine: editor/debug drawing (no-ops), WWW over local files, legacy GUIText.
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+    public static class Gizmos
+    {
+        public static Color color { get; set; }
+
+        public static void DrawLine(Vector3 from, Vector3 to)
+        {
+        }
+
+        public static void DrawWireSphere(Vector3 center, float radius)
+        {
+        }
+    }
+
+    public class GUI
+    {
+        public static void Label(Rect position, string text)
+        {
+        }
+    }
+
+    public class WWW : IDisposable
+    {
+        readonly string m_Text;
+
+        public WWW(string url)
+        {
+            this.url = url;
+            string path = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? url.Substring(7) : url;
+            m_Text = !url.Contains("://") || url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)
+                ? (File.Exists(path) ? File.ReadAllText(path) : "") : "";
+        }
+
+        public string url { get; private set; }
+        public bool isDone { get { return true; } }
+        public string text { get { return m_Text; } }
+
+        public void Dispose()
+        {
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    // The legacy GUI text component: a type only, nothing reaches it.
+    public class GUIText : Behaviour
+    {
+    }
+}
+
+namespace UnityEngine.Serialization
+{
+    // Imported by src; the attribute renames a serialized field in the editor.
+    [AttributeUsage(AttributeTargets.Field)]
+    public class FormerlySerializedAsAttribute : Attribute
+    {
+        public FormerlySerializedAsAttribute(string oldName)
+        {
+        }
+    }
+}

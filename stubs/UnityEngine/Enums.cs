@@ -1,0 +1,40 @@
+// Stand-in for the Unity engine: engine enums.
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0,
+        Escape = 27,
+        Space = 32,
+        Alpha1 = 49,
+        Alpha2 = 50,
+        A = 97,
+        C = 99,
+        D = 100,
+        H = 104,
+        P = 112,
+        RightArrow = 275,
+        LeftArrow = 276
+    }
+
+    public enum FilterMode { Point, Bilinear, Trilinear }
+
+    public enum ForceMode2D { Force, Impulse }
+
+    public enum RuntimePlatform
+    {
+        OSXPlayer = 1,
+        WindowsPlayer = 2,
+        IPhonePlayer = 8,
+        Android = 11,
+        LinuxPlayer = 13
+    }
+
+    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+
+    public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
+
+    public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+
+    public enum DeviceOrientation { Unknown, Portrait, PortraitUpsideDown, LandscapeLeft, LandscapeRight, FaceUp, FaceDown }
+}
