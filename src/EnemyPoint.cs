@@ -200,7 +200,7 @@ public class EnemyPoint : MonoBehaviour
                 {
                     // Setting the timer to -5 makes the player wait five extra seconds beyond
                     // timeBeforeParticles once play resumes.
-                    if ((PlayerController.Instance != null && (PlayerController.Instance.IsDead || !PlayerController.Instance.IsVisible)) || (PlayerController.Instance.IsBlowhole == true))
+                    if (PlayerController.Instance == null || PlayerController.Instance.IsDead || !PlayerController.Instance.IsVisible || (PlayerController.Instance.IsBlowhole == true))
                     {
                         _timeInTrigger = -5;
                         return;

@@ -79,14 +79,6 @@ public abstract class Sections_SpawnerBase : MonoBehaviour
         current = null;
     }
 
-    /// <summary>
-    /// Runs the subclass's Init again, which picks the stage a run starts from.
-    /// </summary>
-    public void RestartStages()
-    {
-        Init();
-    }
-
     public int StagesReached()
     {
         return _StagesReached();
