@@ -74,7 +74,8 @@ namespace UnityEngine
             return (int)h;
         }
 
-        // Stand-in: the message `method` is sent `delay` seconds after SetBool(key, true), SetTrigger(key) or Play(key).
+        // Stand-in: the message `method` is sent `delay` seconds after SetBool(key, true), SetTrigger(key) or Play(key);
+        // a key "!name" matches SetBool(name, false).
         public void AddClipEvent(string parameterOrState, string method, float delay = 0f, bool unscaledTime = false)
         {
             if (clipEvents == null) clipEvents = new List<ClipEvent>();
@@ -98,7 +99,7 @@ namespace UnityEngine
         public void SetBool(string name, bool value)
         {
             Set(name, AnimatorControllerParameterType.Bool, value ? 1f : 0f);
-            if (value) Schedule(name);
+            Schedule(value ? name : "!" + name);
         }
 
         public bool GetBool(string name) { return Get(name) != 0f; }
