@@ -25,9 +25,7 @@ public class FreeChestButton : MonoBehaviour
 
 	void Update ()
 	{
-		// Text is refreshed only while waiting; once a gift is available the button stays on until
-		// disabled.
-		if (!_enable) { SetText(); }
+		SetText();
 		_myButton.interactable = _enable;
 	}
 	

@@ -328,7 +328,7 @@ public class GameManager : MonoBehaviour
 		string msg = string.Empty;
 		bool newBest = false;
 
-		newBest = (SaveData.Instance.TotalPoints == PointsRecorder.Instance.Points);
+		newBest = PointsRecorder.Instance.NewHighScore;
 
 		if(newBest)
 		{

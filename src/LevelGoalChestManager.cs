@@ -226,9 +226,7 @@ public class LevelGoalChestManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Removes the stars from the first pick before new values are set. setupChests was cleared
-    /// earlier, so the same values are shown again here, just reshuffled via PrepareWinValues only
-    /// on a fresh enable.
+    /// Removes the stars from the first pick, then sets the next value set in a new order.
     /// </summary>
     void PickAgainReset()
     {
@@ -241,6 +239,7 @@ public class LevelGoalChestManager : MonoBehaviour
 
         SaveData.Instance.TotalStars -= starsWon;
         chosenChest                  = -1;
+        setupChests                  = true;
         SetChests();
         ChestsSetActive(false);
         ChestsSetActive(true);

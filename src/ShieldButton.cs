@@ -32,13 +32,13 @@ public class ShieldButton : MonoBehaviour {
         // earlier loop.
         StopCoroutine(UpdateShieldButton());
 
+        timerUpdating = true;
         if (isActiveAndEnabled) {
             StartCoroutine(UpdateShieldButton());
         }
     }
 
     private IEnumerator UpdateShieldButton() {
-        // Once false the loop never runs again on this component, even after a later Refresh.
         while (timerUpdating) {
             int secondsUntilShieldButtonActive = ShieldManager.Instance.SecondsRemaining();
 

@@ -211,9 +211,12 @@ public class StarChain : StarChainBase
 	/// Once every star is destroyed or collected the chain object removes itself.
 	/// </summary>
 	public void RemoveStar(GameObject item) {
-		starsInChain.RemoveAll(p => p == item);
+		// The slot is kept (emptied), so StarCollected's index still points at the right star.
+		int slot = starsInChain.IndexOf(item);
+		if (slot >= 0)
+			starsInChain[slot] = null;
 		
-		if(starsInChain.Count == 0) {
+		if(starsInChain.TrueForAll(p => p == null)) {
 			Destroy(gameObject);
 		}
 	}

@@ -8,9 +8,6 @@ using UnityEngine.UI;
 public class UnlockPrizeButton : MonoBehaviour {
     public Text myText;
     Button _myButton;
-    /// <summary>
-    /// Never assigned here, so it stays false: text refreshes every frame and the button stays off.
-    /// </summary>
     bool _enable;
 
     #region setup
@@ -34,5 +31,6 @@ public class UnlockPrizeButton : MonoBehaviour {
 
     void SetText() {
         myText.text = GachaMachine.PrizeButtonText();
+        _enable = GachaMachine.CanAffordPrize();
     }
 }

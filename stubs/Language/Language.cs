@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using UnityEngine;
 
 /// <summary>
 /// The languages the game names; each has a strings table Languages/&lt;CODE&gt;.txt.
@@ -24,11 +25,12 @@ public enum LanguageCode
 /// <summary>
 /// Reads the strings tables shipped beside the program (lines "key=text"). EN is loaded on first
 /// use; a key missing from the current language falls back to EN, and an unknown key comes back
-/// as "#!#key#!#". The choice is kept in memory only.
+/// as "#!#key#!#". The library remembers the choice across starts in PlayerPrefs.
 /// </summary>
 public static class Language
 {
     const LanguageCode DefaultLanguage = LanguageCode.EN;
+    const string ChoiceKey = "Language.Choice";
 
     static Dictionary<string, string> defaultStrings;
     static Dictionary<string, string> currentStrings;
@@ -69,6 +71,7 @@ public static class Language
         }
         currentStrings = strings;
         currentLanguage = code;
+        PlayerPrefs.SetString(ChoiceKey, code.ToString());
         return true;
     }
 
@@ -78,6 +81,11 @@ public static class Language
         {
             defaultStrings = Read(DefaultLanguage) ?? new Dictionary<string, string>();
             currentStrings = defaultStrings;
+            LanguageCode saved;
+            if (Enum.TryParse(PlayerPrefs.GetString(ChoiceKey, ""), out saved))
+            {
+                SwitchLanguage(saved);
+            }
         }
     }
 

@@ -1,0 +1,57 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The rules the run jobs rest on: local best scores, scroll speed stages and section stage picks.
+/// (The retry and continue conditions need the scene: RunJobTests drive them through the host.)</summary>
+public class RunRuleTests
+{
+    [Fact]
+    public void LocalBestScoresKeepTheFiveHighest_HighestFirst()
+    {
+        var save = new SaveData();
+        foreach (int score in new[] { 50, 90, 70, 60, 80, 75, 10 })
+        {
+            save.AddNewLocalScore(score);
+        }
+        Assert.Equal(new List<int> { 90, 80, 75, 70, 60 }, save.localBestScores);
+    }
+
+    [Fact]
+    public void ScrollStageRampsFromTheSpeedItStartsAtToItsFinalSpeed_ThenCompletes()
+    {
+        ScrollManager scroll = Object.FindObjectOfType<ScrollManager>() ?? new GameObject("Scroll").AddComponent<ScrollManager>();
+        scroll._currentSpeed = 1f;
+        var stage = new ScrollManager.TimeStage { stageLength = 10f, stageFinalSpeed = 3f };
+
+        Assert.False(stage.IsComplete());
+        stage.AddTime(5f);
+        Assert.Equal(2f, stage.CurrentSpeed(), 4);
+        Assert.False(stage.IsComplete());
+        stage.AddTime(6f);
+        Assert.True(stage.IsComplete());
+        Assert.Equal(3f, stage.CurrentSpeed(), 4);
+    }
+
+    [Fact]
+    public void StagePicksNeverRepeatARegularSection_GiveSpecialsOnlyAfterTheirMinimum_AndCompleteAfterTheirCount()
+    {
+        GameObject a = EngineHost.NewPrefab("A"), b = EngineHost.NewPrefab("B"), special = EngineHost.NewPrefab("S");
+        var stage = new SectionsStage
+        {
+            Sections = new[] { a, b }, SpecialSections = new[] { special }, chanceOfSpecial = 1f,
+            minSpawnsBeforespecials = 2, minSpawnsBetweenSpecials = 3, NumberOfSectionsForStage = 5
+        };
+
+        GameObject first = stage.GrabRandomSection(true, true), second = stage.GrabRandomSection(true, true);
+        Assert.NotSame(first, second);
+        Assert.NotSame(special, second);
+        Assert.Same(special, stage.GrabRandomSection(true, true));
+        Assert.NotSame(special, stage.GrabRandomSection(true, true));
+        Assert.False(stage.SectionComplete);
+        Assert.NotSame(special, stage.GrabRandomSection(false, false));
+        Assert.False(stage.SectionComplete);
+        stage.GrabRandomSection(true, true);
+        Assert.True(stage.SectionComplete);
+    }
+}
