@@ -119,6 +119,7 @@ public class EconomyJobTests
         }
         string output = host.Run(c.ToArray());
         Assert.Contains("[Gacha Machine] Not enough stars!?", output);
+        Assert.Single(Regex.Matches(output, "no active object named StoreClose"));
         Assert.Equal(800 + RunClams(output) - 750, int.Parse(Field(host.Save, "totalStars")));
         Assert.Equal(3, Regex.Matches(Field(host.Save, "characterUnlocks"), ":true").Count);
         Assert.Equal("1", Field(host.Save, "wheelDuplicateCount"));

@@ -4,6 +4,7 @@ using Xunit;
 
 /// <summary>The rules the run jobs rest on: local best scores, scroll speed stages and section stage picks.
 /// (The retry and continue conditions need the scene: RunJobTests drive them through the host.)</summary>
+[Collection("SaveData")]
 public class RunRuleTests
 {
     [Fact]

@@ -9,6 +9,7 @@ using Xunit;
 
 /// <summary>The rules the services rest on: which save copy loads, the version reset, the save's time
 /// fields, LocM's placeholders and the free-gift reminder times.</summary>
+[Collection("SaveData")]
 public class ServiceRuleTests
 {
     static string NewDataDir()
