@@ -126,14 +126,15 @@ public class EconomyJobTests
     }
 
     [Fact]
-    public void FreeChest_CollectedOnce_ClamsAdded_NextTimeSavedAndKept()
+    public void FreeChest_CollectedOnce_DoubledByAd_NextTimeSavedAndKept()
     {
         var host = Returning("gamesPlayed:2");
-        string output = host.Run(PlayRun("click Prize", "click FreeChest", "wait 2", "click ChestOpen", "wait 5", "click ChestClose",
-            "wait 3", "click FreeChest"));
+        string output = host.Run(PlayRun("click Prize", "click FreeChest", "wait 2", "click ChestOpen", "wait 5",
+            "click DoubleGiftAccept", "wait 4", "click ChestClose", "wait 3", "click FreeChest"));
         Assert.Contains("Prize is not interactable", output);
+        Assert.Contains("type=DoubleReward", output);
         Assert.Contains("FreeChest is not interactable", output);
-        Assert.Equal(RunClams(output) + 250, int.Parse(Field(host.Save, "totalStars")));
+        Assert.Equal(RunClams(output) + 500, int.Parse(Field(host.Save, "totalStars")));
         Assert.Equal("1", Field(host.Save, "NumFreeChests"));
         string next = Field(host.Save, "serialisedNextFreeChest");
         Assert.NotEqual("-1", next);
