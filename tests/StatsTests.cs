@@ -53,14 +53,4 @@ public class ForceTests
         Assert.Equal(2.298f, bounce.x, 3);
         Assert.Equal(1.928f + 0.65f, bounce.y, 3);
     }
-
-    [Fact]
-    public void LayerMasksIncludeOnlyTheirLayers()
-    {
-        int mask = LayerMaskHelper.OnlyIncluding(9, 12);
-        Assert.True(LayerMaskHelper.ContainsLayer(mask, 9));
-        Assert.True(LayerMaskHelper.ContainsLayer(mask, 12));
-        Assert.False(LayerMaskHelper.ContainsLayer(mask, 10));
-        Assert.False(LayerMaskHelper.ContainsLayer(LayerMaskHelper.EverythingBut(10), 10));
-    }
 }

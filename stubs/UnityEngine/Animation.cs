@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorControllerParameterType { Float = 1, Int = 3, Bool = 4, Trigger = 9 }
+    public enum AnimatorControllerParameterType { Float = 1, Bool = 4, Trigger = 9 }
 
     public class AnimatorControllerParameter
     {
@@ -56,12 +56,8 @@ namespace UnityEngine
         [field: SerializeField] public float speed { get; set; } = 1f;
         [SerializeField] private List<ClipEvent> clipEvents = new List<ClipEvent>();
         [NonSerialized] private Dictionary<string, AnimatorControllerParameter> types;
-        [NonSerialized] private Dictionary<string, float> values;
-        [NonSerialized] private Dictionary<int, string> states;
 
         private Dictionary<string, AnimatorControllerParameter> Types { get { return types ?? (types = new Dictionary<string, AnimatorControllerParameter>()); } }
-        private Dictionary<string, float> Values { get { return values ?? (values = new Dictionary<string, float>()); } }
-        private Dictionary<int, string> States { get { return states ?? (states = new Dictionary<int, string>()); } }
 
         // Every parameter set so far.
         public AnimatorControllerParameter[] parameters { get { return new List<AnimatorControllerParameter>(Types.Values).ToArray(); } }
@@ -82,47 +78,31 @@ namespace UnityEngine
             clipEvents.Add(new ClipEvent { key = parameterOrState, method = method, delay = delay, unscaledTime = unscaledTime });
         }
 
-        // Stand-in: the state last played on the layer (null if none).
-        public string CurrentState(int layer = 0) { string s; return States.TryGetValue(layer, out s) ? s : null; }
-
-        // Stand-in: a bool parameter is true or a trigger is set.
-        public bool IsSet(string parameter) { return Get(parameter) != 0f; }
-
-        private float Get(string name) { float v; return Values.TryGetValue(name, out v) ? v : 0f; }
-
-        private void Set(string name, AnimatorControllerParameterType type, float value)
+        private void Set(string name, AnimatorControllerParameterType type)
         {
             if (!Types.ContainsKey(name)) Types[name] = new AnimatorControllerParameter { name = name, type = type };
-            Values[name] = value;
         }
 
         public void SetBool(string name, bool value)
         {
-            Set(name, AnimatorControllerParameterType.Bool, value ? 1f : 0f);
+            Set(name, AnimatorControllerParameterType.Bool);
             Schedule(value ? name : "!" + name);
         }
 
-        public bool GetBool(string name) { return Get(name) != 0f; }
-
-        public void SetFloat(string name, float value) { Set(name, AnimatorControllerParameterType.Float, value); }
-
-        public float GetFloat(string name) { return Get(name); }
-
-        public void SetInteger(string name, int value) { Set(name, AnimatorControllerParameterType.Int, value); }
+        public void SetFloat(string name, float value) { Set(name, AnimatorControllerParameterType.Float); }
 
         public void SetTrigger(string name)
         {
-            Set(name, AnimatorControllerParameterType.Trigger, 1f);
+            Set(name, AnimatorControllerParameterType.Trigger);
             Schedule(name);
         }
 
-        public void ResetTrigger(string name) { Set(name, AnimatorControllerParameterType.Trigger, 0f); }
+        public void ResetTrigger(string name) { Set(name, AnimatorControllerParameterType.Trigger); }
 
         public void Play(string stateName) { Play(stateName, -1, 0f); }
 
         public void Play(string stateName, int layer, float normalizedTime)
         {
-            States[layer < 0 ? 0 : layer] = stateName;
             Schedule(stateName);
         }
 

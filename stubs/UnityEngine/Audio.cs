@@ -22,7 +22,6 @@ namespace UnityEngine
         [field: SerializeField] public float volume { get; set; } = 1f;
         [field: SerializeField] public float pitch { get; set; } = 1f;
         [field: SerializeField] public bool loop { get; set; }
-        [field: SerializeField] public bool mute { get; set; }
         [field: SerializeField] public Audio.AudioMixerGroup outputAudioMixerGroup { get; set; }
         [NonSerialized] private bool playing;
         [NonSerialized] private float startTime, offset;

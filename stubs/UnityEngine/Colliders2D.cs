@@ -123,15 +123,6 @@ namespace UnityEngine
             }
         }
 
-        public Bounds bounds
-        {
-            get
-            {
-                Shape2D s = WorldShape();
-                return new Bounds(new Vector3(s.cx, s.cy, transform.position.z), new Vector3(2f * (s.hx + s.r), 2f * (s.hy + s.r), 0f));
-            }
-        }
-
         internal Vector2 Scale
         {
             get
@@ -212,7 +203,6 @@ namespace UnityEngine
 
         public Collider2D collider { get; }
         public Collider2D otherCollider { get; }
-        public Rigidbody2D rigidbody { get { return collider.attachedRigidbody; } }
         public GameObject gameObject { get { return collider.gameObject; } }
         public Transform transform { get { return collider.transform; } }
         public ContactPoint2D[] contacts { get; }

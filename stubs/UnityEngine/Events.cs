@@ -112,10 +112,6 @@ namespace UnityEngine.Events
     {
         public UnityEvent() { }
 
-        public void AddListener(UnityAction<T0> call) { AddDelegate(call); }
-
-        public void RemoveListener(UnityAction<T0> call) { RemoveDelegate(call); }
-
         public void Invoke(T0 arg0)
         {
             InvokePersistent(new object[] { arg0 });

@@ -45,11 +45,6 @@ namespace UnityEngine
             return layerName == null ? -1 : Array.IndexOf(Layers, layerName);
         }
 
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < 32 && Layers[layer] != null ? Layers[layer] : "";
-        }
-
         public static int GetMask(params string[] layerNames)
         {
             int mask = 0;

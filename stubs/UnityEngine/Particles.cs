@@ -33,7 +33,6 @@ namespace UnityEngine
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
 
             public float duration { get { return ps.duration; } set { ps.duration = value; } }
-            public bool loop { get { return ps.loop; } set { ps.loop = value; } }
             public MinMaxCurve startSize { get { return ps.startSize; } set { ps.startSize = value; } }
         }
 

@@ -14,7 +14,6 @@ namespace UnityEngine
         public float gravityScale { get; set; } = 1f;
         public bool isKinematic { get; set; }
         public bool simulated { get; set; } = true;
-        public float mass { get { return 1f; } }
 
         internal bool IsDynamic { get { return simulated && !isKinematic; } }
 

@@ -46,8 +46,6 @@ namespace UnityEngine
 
         public static void SetString(string key, string value) { Set(key, value); }
 
-        public static bool HasKey(string key) { return Data.ContainsKey(key); }
-
         public static void Save()
         {
             Dictionary<string, string> d = Data;

@@ -85,10 +85,6 @@ namespace UnityEngine
 
         public Vector3 up { get { return rotation * Vector3.up; } }
 
-        public Vector3 right { get { return rotation * Vector3.right; } }
-
-        public Vector3 forward { get { return rotation * Vector3.forward; } }
-
         public void Rotate(Vector3 eulers) { localRot = localRot * Quaternion.Euler(eulers.x, eulers.y, eulers.z); }
 
         public Vector3 TransformPoint(Vector3 p)

@@ -38,8 +38,6 @@ namespace UnityEngine.UI
     public class Text : Graphic
     {
         [field: SerializeField] public string text { get; set; } = "";
-        [field: SerializeField] public int fontSize { get; set; } = 14;
-        [field: SerializeField] public TextAnchor alignment { get; set; }
     }
 
     [Serializable]
@@ -52,7 +50,7 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Selectable : UIBehaviour, IPointerEnterHandler, IPointerExitHandler
     {
-        protected enum SelectionState { Normal, Highlighted, Pressed, Selected, Disabled }
+        protected enum SelectionState { Normal, Disabled }
 
         [field: SerializeField] public bool interactable { get; set; } = true;
         [field: SerializeField] public Graphic targetGraphic { get; set; }
@@ -90,8 +88,6 @@ namespace UnityEngine.UI
     public class ScrollRect : UIBehaviour
     {
         [field: SerializeField] public RectTransform content { get; set; }
-        [field: SerializeField] public bool horizontal { get; set; } = true;
-        [field: SerializeField] public bool vertical { get; set; } = true;
         [field: SerializeField] public float horizontalNormalizedPosition { get; set; }
     }
 

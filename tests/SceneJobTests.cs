@@ -1,0 +1,129 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text.RegularExpressions;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+/// <summary>The scene jobs no fixed host input reaches on its own (special clam, blowhole) are driven in
+/// process: the scene is loaded and run frame by frame as the host does, the job's entry is put where the
+/// level would put it, and the game's own code does the rest. The share is reached through the host.</summary>
+[Collection("SaveData")]
+public class SceneJobTests
+{
+    static readonly FieldInfo SaveInstance = typeof(SaveData).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
+
+    static void Frames(float seconds, bool tapping = false)
+    {
+        for (int i = 0; i < Mathf.RoundToInt(seconds * 60f); i++)
+        {
+            if (tapping && i % 13 == 0)
+            {
+                EngineHost.Tap(new Vector2(Screen.width * (i % 26 == 0 ? 0.25f : 0.75f), Screen.height * 0.5f));
+            }
+            EngineHost.Frame(1f / 60f);
+        }
+    }
+
+    /// <summary>Loads the scene on a fresh save, plays and starts a run, then runs the test; statics are put back after.</summary>
+    static void InRun(Action test)
+    {
+        string dataPath = EngineHost.DataPath;
+        object save = SaveInstance.GetValue(null);
+        EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "scene-jobs-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(EngineHost.DataPath);
+        SaveInstance.SetValue(null, null);
+        try
+        {
+            GameScene.Register();
+            SceneManager.LoadScene(GameScene.Name);
+            Frames(1f);
+            GameObject.Find("Play").GetComponent<Button>().onClick.Invoke();
+            Frames(5f);
+            Frames(0.7f, true);
+            Assert.False(PlayerController.Instance.IsDead);
+            test();
+        }
+        finally
+        {
+            EngineHost.DataPath = dataPath;
+            SaveInstance.SetValue(null, save);
+        }
+    }
+
+    [Fact]
+    public void SpecialClam_GivesSpeedMeterMusicAndKillingTouch_ThenAllBackToNormal()
+    {
+        InRun(() =>
+        {
+            PlayerController player = PlayerController.Instance;
+            UnityEngine.Object.Instantiate(StarSpawn._instance.starPrefab, player.transform.position, Quaternion.identity);
+            Frames(1.5f, true);
+
+            Assert.True(player.IsSpecial);
+            Assert.Equal(3.5f, ScrollManager.Instance.SpeedCurrent, 2);
+            Assert.True(GameObject.Find("SpecialMeter") != null, "the special meter shows");
+            Assert.Same(MusicManager.Instance.musicTrack_Special, MusicManager.Instance.musicSource.clip);
+
+            var jelly = (ShooterTriggerStay)GameObject.Find("SectionSpawner").GetComponent<oldSectionCreator>().Stages
+                .SelectMany(s => s.Sections).SelectMany(s => s.GetComponentsInChildren<ShooterTriggerStay>())
+                .First(s => s.enemyPrefab.name == "Jelly");
+            GameObject enemy = UnityEngine.Object.Instantiate(jelly.enemyPrefab, player.transform.position, Quaternion.identity);
+            Frames(0.2f, true);
+            Assert.True(enemy.GetComponent<SpecialDie>().IsDead, "an enemy touching the special player dies");
+            Assert.False(player.IsDead);
+
+            Frames(7f, true);
+            Assert.False(player.IsSpecial);
+            Assert.True(ScrollManager.Instance.SpeedCurrent < 3f, "speed " + ScrollManager.Instance.SpeedCurrent);
+            Assert.Null(GameObject.Find("SpecialMeter"));
+            Assert.Same(MusicManager.Instance.musicTrack_Main, MusicManager.Instance.musicSource.clip);
+        });
+    }
+
+    [Fact]
+    public void Blowhole_CapturesThePlayer_LaunchesItUpAClamChain_AndTheScrollFollows()
+    {
+        InRun(() =>
+        {
+            PlayerController player = PlayerController.Instance;
+            GameObject prefab = GameObject.Find("SectionSpawner").GetComponent<oldSectionCreator>().Stages
+                .SelectMany(s => s.Sections).First(s => s.name == "Section_Blowhole");
+            Vector3 carrot = prefab.transform.Find("Blowhole/BlowholeForce/CarrotPoint").position - prefab.transform.position;
+            UnityEngine.Object.Instantiate(prefab, player.transform.position - carrot, Quaternion.identity,
+                ScrollManager.Instance.SectionsHolderTransform);
+
+            bool captured = false, launched = false;
+            float topSpeed = 0f;
+            for (int i = 0; i < 240; i++)
+            {
+                Frames(1f / 60f);
+                captured |= player.IsBlowhole;
+                launched |= player.IsBlowhole && player.GetComponent<Rigidbody2D>().velocity.y > 2f;
+                topSpeed = Mathf.Max(topSpeed, ScrollManager.Instance.SpeedCurrent);
+            }
+            Assert.True(captured && launched, "the blowhole takes the player and shoots it up");
+            Assert.True(topSpeed > 2f, "the scroll follows the launched player: top speed " + topSpeed);
+            Assert.False(player.IsBlowhole);
+            Assert.Equal(4, ScreenshotManager.inst.lastPriority);
+        });
+    }
+
+    [Fact]
+    public void Share_ACapturedMomentShowsTheSharePanelAtGameOver_AndShareSendsTheScore()
+    {
+        var run = new HostRun();
+        var commands = new[] { "wait 1", "click Play", "wait 5", "tap left", "wait 0.3", "tap right", "wait 0.33" }
+            .Concat(Enumerable.Range(0, 150).SelectMany(i => new[] { i % 2 == 0 ? "tap right" : "tap left", "wait 0.22" }))
+            .Concat(new[] { "wait 10", "click Share", "wait 1", "quit" });
+        string output = run.Run(commands.ToArray());
+
+        string points = Regex.Match(output, @"GameOver \{.*points=(\d+)\}").Groups[1].Value;
+        Assert.True(File.Exists(Path.Combine(run.DataDir, "happy.jpg")), output);
+        Assert.Matches(@"\[Share\] .*I scored " + points + " points! \\| .*happy.jpg", output);
+        Assert.Contains("[Analytics] Share {runs=1, best_score=" + points + ", count=1}", output);
+    }
+}
