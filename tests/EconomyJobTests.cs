@@ -20,16 +20,13 @@ public class EconomyJobTests
     /// <summary>A host run on a save made from the template with the given fields replaced.</summary>
     static HostRun Returning(params string[] fields)
     {
-        var host = new HostRun();
         string json = Template;
         foreach (string f in fields)
         {
             string key = f.Substring(0, f.IndexOf(':'));
             json = Regex.Replace(json, "\"" + key + "\":(\\{[^}]*\\}|[^,}]*)", "\"" + key + "\":" + f.Substring(key.Length + 1));
         }
-        Directory.CreateDirectory(Path.GetDirectoryName(host.SavePath));
-        File.WriteAllText(host.SavePath, json);
-        return host;
+        return new HostRun().WithSave(json);
     }
 
     /// <summary>Play from the menu, tapping left and right, until the run ends (free retries included).</summary>

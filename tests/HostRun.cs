@@ -22,6 +22,14 @@ public sealed class HostRun
 
     public string Save => File.ReadAllText(SavePath);
 
+    /// <summary>A returning player's save, as an earlier session would have left it, written before the start.</summary>
+    public HostRun WithSave(string json)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(SavePath));
+        File.WriteAllText(SavePath, json);
+        return this;
+    }
+
     /// <summary>Starts the game, sends the commands, and returns everything it printed.</summary>
     public string Run(params string[] commands)
     {

@@ -28,10 +28,7 @@ public class RunJobTests
     /// <summary>A returning player's save, as an earlier session would have left it.</summary>
     static HostRun Returning(int gamesPlayed)
     {
-        var run = new HostRun();
-        Directory.CreateDirectory(Path.GetDirectoryName(run.SavePath));
-        File.WriteAllText(run.SavePath, "{\"@type\":\"SaveData\",\"gamesPlayed\":" + gamesPlayed + ",\"lastSaveVersion\":4}");
-        return run;
+        return new HostRun().WithSave("{\"@type\":\"SaveData\",\"gamesPlayed\":" + gamesPlayed + ",\"lastSaveVersion\":4}");
     }
 
     static int Count(string text, string part) { return Regex.Matches(text, Regex.Escape(part)).Count; }

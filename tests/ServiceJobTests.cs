@@ -131,7 +131,7 @@ public class ServiceJobTests
     public void Notifications_PauseSchedulesTheGiftReminders_ResumeCancels_OffMeansNone()
     {
         var host = new HostRun();
-        Write(host.SavePath, "{\"@type\":\"SaveData\",\"notificationsActive\":true,\"lastSaveVersion\":4,\"serialisedNextFreeChest\":"
+        host.WithSave("{\"@type\":\"SaveData\",\"notificationsActive\":true,\"lastSaveVersion\":4,\"serialisedNextFreeChest\":"
             + DateTime.Now.AddHours(1).ToBinary() + "}");
         string output = host.Run("wait 1", "pause", "resume", "click Options", "click Notifications", "click OptionsClose", "pause");
 
@@ -167,7 +167,7 @@ public class ServiceJobTests
     public void BackButton_ClosesStoreCreditsOptions_CancelsTheOffer_GoesHome_ThenQuits()
     {
         var host = new HostRun();
-        Write(host.SavePath, "{\"@type\":\"SaveData\",\"gamesPlayed\":3,\"lastSaveVersion\":4}");
+        host.WithSave("{\"@type\":\"SaveData\",\"gamesPlayed\":3,\"lastSaveVersion\":4}");
         string output = host.Run("wait 1", "click Store", "wait 1", "key Escape", "wait 1", "click StoreNext", "click Options",
             "click Credits", "key Escape", "click CreditsClose", "key Escape", "click Play", "wait 3", "tap left", "wait 0.3", "key P",
             "key P", "wait 8", "key Escape", "wait 2", "key Escape", "wait 2", "key Escape");
