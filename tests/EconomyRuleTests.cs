@@ -13,22 +13,6 @@ using Xunit;
 [Collection("SaveData")]
 public class EconomyRuleTests
 {
-    static readonly FieldInfo Instance = typeof(SaveData).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
-
-    static void WithSave(SaveData data, Action body)
-    {
-        object kept = Instance.GetValue(null);
-        try
-        {
-            Instance.SetValue(null, data);
-            body();
-        }
-        finally
-        {
-            Instance.SetValue(null, kept);
-        }
-    }
-
     static T Make<T>() where T : Component => new GameObject(typeof(T).Name).AddComponent<T>();
 
     [Fact]
@@ -40,7 +24,7 @@ public class EconomyRuleTests
         Assert.Equal(new[] { 5, 10, 30, 60, 180, 360, 360 }, new[] { 1, 2, 3, 4, 5, 6, 12 }.Select(game.MinutesUntillNextChest));
 
         var data = new SaveData();
-        WithSave(data, () =>
+        Saves.With(data, () =>
         {
             Assert.True(FreeChestManager.FreeChestAvailable());
             Assert.Equal("FREE GIFT", FreeChestManager.FreeChestButtonText());
@@ -57,7 +41,7 @@ public class EconomyRuleTests
     {
         var shield = Make<ShieldManager>();
         var data = new SaveData();
-        WithSave(data, () =>
+        Saves.With(data, () =>
         {
             Assert.Equal(0, shield.SecondsRemaining());
             Assert.False(shield.IsShieldActived());
@@ -75,7 +59,7 @@ public class EconomyRuleTests
     {
         var ads = Make<AdManager>();
         var data = new SaveData { gamesPlayed = 3, gamesPlayedSession = 2 };
-        WithSave(data, () =>
+        Saves.With(data, () =>
         {
             Assert.True(ads.CanShowInterstitial());
             data.gamesPlayedSession = 1;
@@ -100,7 +84,7 @@ public class EconomyRuleTests
             Make<GameManager>();
         }
         var data = new SaveData { gamesPlayed = 2, TotalStars = 600 };
-        WithSave(data, () =>
+        Saves.With(data, () =>
         {
             var panels = Make<OfferPanels>();
             Offer Panel(OfferPanelTypes type, int priority)
@@ -157,7 +141,7 @@ public class EconomyRuleTests
         var product = (Product)Activator.CreateInstance(typeof(Product), BindingFlags.NonPublic | BindingFlags.Instance, null,
             new object[] { definition, null }, null);
         var data = new SaveData();
-        WithSave(data, () =>
+        Saves.With(data, () =>
         {
             foreach (var (reason, result) in new[] { (PurchaseFailureReason.UserCancelled, IAPResults.CANCELLED),
                 (PurchaseFailureReason.PurchasingUnavailable, IAPResults.BLOCKED),

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -14,8 +13,6 @@ using Xunit;
 [Collection("SaveData")]
 public class SceneJobTests
 {
-    static readonly FieldInfo SaveInstance = typeof(SaveData).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
-
     static void Frames(float seconds, bool tapping = false)
     {
         for (int i = 0; i < Mathf.RoundToInt(seconds * 60f); i++)
@@ -32,25 +29,25 @@ public class SceneJobTests
     static void InRun(Action test)
     {
         string dataPath = EngineHost.DataPath;
-        object save = SaveInstance.GetValue(null);
         EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "scene-jobs-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(EngineHost.DataPath);
-        SaveInstance.SetValue(null, null);
         try
         {
-            GameScene.Register();
-            SceneManager.LoadScene(GameScene.Name);
-            Frames(1f);
-            GameObject.Find("Play").GetComponent<Button>().onClick.Invoke();
-            Frames(5f);
-            Frames(0.7f, true);
-            Assert.False(PlayerController.Instance.IsDead);
-            test();
+            Saves.With(null, () =>
+            {
+                GameScene.Register();
+                SceneManager.LoadScene(GameScene.Name);
+                Frames(1f);
+                GameObject.Find("Play").GetComponent<Button>().onClick.Invoke();
+                Frames(5f);
+                Frames(0.7f, true);
+                Assert.False(PlayerController.Instance.IsDead);
+                test();
+            });
         }
         finally
         {
             EngineHost.DataPath = dataPath;
-            SaveInstance.SetValue(null, save);
         }
     }
 

@@ -28,18 +28,6 @@ public class ServiceJobTests
         return Regex.Replace(json, @"""serialisedLastSaveTime"":-?\d+", "");
     }
 
-    static string SaveText(int highScore, DateTime time, int version)
-    {
-        return "{\"@type\":\"SaveData\",\"HighScore\":" + highScore + ",\"serialisedLastSaveTime\":" + time.ToBinary()
-            + ",\"lastSaveVersion\":" + version + "}";
-    }
-
-    static void Write(string path, string text)
-    {
-        Directory.CreateDirectory(Path.GetDirectoryName(path));
-        File.WriteAllText(path, text);
-    }
-
     [Fact]
     public void Boot_CreatesTheSave_SignsIn_AndBackInTheMenuQuits()
     {
@@ -66,19 +54,19 @@ public class ServiceJobTests
         Assert.Equal(NoTime(edited), NoTime(Saved(output)));
 
         string cloud = Path.Combine(host.DataDir, "cloud", "users", Device, "value.json");
-        Write(cloud, SaveText(900, DateTime.Now.AddMinutes(5), 4));
+        Saves.Write(cloud, Saves.Text(900, 4, DateTime.Now.AddMinutes(5)));
         output = host.Run("wait 0.5", "click Options", "click OptionsClose");
         Assert.Contains("*** Using Cloud", output);
         Assert.Contains("\"HighScore\":900", host.Save);
 
         File.Delete(host.SavePath);
-        Write(cloud, SaveText(700, DateTime.Now, 4));
+        Saves.Write(cloud, Saves.Text(700, 4, DateTime.Now));
         output = host.Run("wait 0.5", "click Options", "click OptionsClose");
         Assert.Contains("*** No Local, Using Cloud", output);
         Assert.Contains("\"HighScore\":700", host.Save);
 
         File.Delete(cloud);
-        File.WriteAllText(host.SavePath, SaveText(300, DateTime.Now, 3));
+        File.WriteAllText(host.SavePath, Saves.Text(300, 3, DateTime.Now));
         output = host.Run("wait 0.5");
         Assert.Contains("** Stomping version to due mismiatch - Save? 3 actual? 4", output);
         Assert.Contains("\"HighScore\":0,", host.Save);

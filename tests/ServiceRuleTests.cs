@@ -20,20 +20,13 @@ public class ServiceRuleTests
         return Path.Combine(dir, "Save", "PlayerDataFile.txt");
     }
 
-    static string Copy(int highScore, int version, DateTime time)
-    {
-        return "{\"@type\":\"SaveData\",\"HighScore\":" + highScore + ",\"lastSaveVersion\":" + version
-            + ",\"serialisedLastSaveTime\":" + time.ToBinary() + "}";
-    }
-
     /// <summary>Loads with the given local file text and cloud text (null: none); the HighScore of the copy used, or -1.</summary>
     static int Loaded(string local, string cloud)
     {
         string path = NewDataDir();
         if (local != null)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, local);
+            Saves.Write(path, local);
         }
         FirebaseManager.Instance.LoadedData = cloud;
         SaveData data;
@@ -44,13 +37,13 @@ public class ServiceRuleTests
     public void SaveCopy_HigherVersionWins_ThenLaterTime_ThenLocal_AndCloudStandsInForAMissingOrBrokenFile()
     {
         DateTime now = DateTime.Now;
-        Assert.Equal(2, Loaded(Copy(1, 4, now), Copy(2, 5, now.AddDays(-1))));
-        Assert.Equal(1, Loaded(Copy(1, 5, now.AddDays(-1)), Copy(2, 4, now)));
-        Assert.Equal(2, Loaded(Copy(1, 4, now), Copy(2, 4, now.AddSeconds(1))));
-        Assert.Equal(1, Loaded(Copy(1, 4, now.AddSeconds(1)), Copy(2, 4, now)));
-        Assert.Equal(1, Loaded(Copy(1, 4, now), null));
-        Assert.Equal(2, Loaded(null, Copy(2, 4, now)));
-        Assert.Equal(2, Loaded("{\"@type\":\"NoSuchType\"}", Copy(2, 4, now)));
+        Assert.Equal(2, Loaded(Saves.Text(1, 4, now), Saves.Text(2, 5, now.AddDays(-1))));
+        Assert.Equal(1, Loaded(Saves.Text(1, 5, now.AddDays(-1)), Saves.Text(2, 4, now)));
+        Assert.Equal(2, Loaded(Saves.Text(1, 4, now), Saves.Text(2, 4, now.AddSeconds(1))));
+        Assert.Equal(1, Loaded(Saves.Text(1, 4, now.AddSeconds(1)), Saves.Text(2, 4, now)));
+        Assert.Equal(1, Loaded(Saves.Text(1, 4, now), null));
+        Assert.Equal(2, Loaded(null, Saves.Text(2, 4, now)));
+        Assert.Equal(2, Loaded("{\"@type\":\"NoSuchType\"}", Saves.Text(2, 4, now)));
         Assert.Equal(-1, Loaded(null, null));
     }
 
@@ -58,11 +51,10 @@ public class ServiceRuleTests
     public void OlderOrMissingVersion_IsResetToDefaults_AndWrittenAtOnce()
     {
         MethodInfo load = typeof(SaveData).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static);
-        foreach (string old in new[] { Copy(512, 3, DateTime.Now), "{\"@type\":\"SaveData\",\"HighScore\":512}" })
+        foreach (string old in new[] { Saves.Text(512, 3, DateTime.Now), "{\"@type\":\"SaveData\",\"HighScore\":512}" })
         {
             string path = NewDataDir();
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            File.WriteAllText(path, old);
+            Saves.Write(path, old);
             FirebaseManager.Instance.LoadedData = null;
 
             var data = (SaveData)load.Invoke(null, null);
@@ -114,8 +106,6 @@ public class ServiceRuleTests
     [Fact]
     public void GiftReminders_AtTheChestTimeWhilePending_ThenTenOClockThreeFiveAndSevenDaysOn()
     {
-        FieldInfo instance = typeof(SaveData).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
-        object kept = instance.GetValue(null);
         GameObject go = new GameObject("Managers");
         GameManager game = go.AddComponent<GameManager>();
         if (LocM.inst == null)
@@ -125,41 +115,41 @@ public class ServiceRuleTests
         var data = new SaveData();
         try
         {
-            instance.SetValue(null, data);
-            foreach (bool pending in new[] { true, false })
+            Saves.With(data, () =>
             {
-                data.NextFreeChest = DateTime.Now.AddHours(pending ? 1 : -1);
-                game.CancelAllNotifications();
-                DateTime now = DateTime.Now;
-                game.SetupNotifications();
+                foreach (bool pending in new[] { true, false })
+                {
+                    data.NextFreeChest = DateTime.Now.AddHours(pending ? 1 : -1);
+                    game.CancelAllNotifications();
+                    DateTime now = DateTime.Now;
+                    game.SetupNotifications();
 
-                var notes = EtceteraAndroid.Notifications;
-                Assert.Equal(pending ? 4 : 3, notes.Count);
-                int first = notes.Count - 3;
-                if (pending)
-                {
-                    Assert.Equal(0, notes[0].requestCode);
-                    Assert.InRange(notes[0].secondsFromNow, 3590, 3600);
+                    var notes = EtceteraAndroid.Notifications;
+                    Assert.Equal(pending ? 4 : 3, notes.Count);
+                    int first = notes.Count - 3;
+                    if (pending)
+                    {
+                        Assert.Equal(0, notes[0].requestCode);
+                        Assert.InRange(notes[0].secondsFromNow, 3590, 3600);
+                    }
+                    for (int i = 0; i < 3; i++)
+                    {
+                        double expected = (now.Date.AddHours(10).AddDays(3 + 2 * i) - now).TotalSeconds;
+                        Assert.Equal(i + 1, notes[first + i].requestCode);
+                        Assert.InRange(notes[first + i].secondsFromNow, expected - 5, expected + 1);
+                    }
                 }
-                for (int i = 0; i < 3; i++)
-                {
-                    double expected = (now.Date.AddHours(10).AddDays(3 + 2 * i) - now).TotalSeconds;
-                    Assert.Equal(i + 1, notes[first + i].requestCode);
-                    Assert.InRange(notes[first + i].secondsFromNow, expected - 5, expected + 1);
-                }
-            }
+            });
         }
         finally
         {
-            instance.SetValue(null, kept);
             game.CancelAllNotifications();
         }
     }
+
     [Fact]
     public void ShareMessage_NamesANewBestOnlyWhenTheRunBeatTheHighScore()
     {
-        FieldInfo instance = typeof(SaveData).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
-        object kept = instance.GetValue(null);
         NewDataDir();
         GameObject go = new GameObject("Managers");
         GameManager game = go.AddComponent<GameManager>();
@@ -172,22 +162,57 @@ public class ServiceRuleTests
         data.TotalPoints = 1000;
         try
         {
-            instance.SetValue(null, data);
-            var messages = new System.Collections.Generic.List<string>();
-            foreach (int run in new[] { 400, 350 })
+            Saves.With(data, () =>
             {
-                PointsRecorder.Instance.Reset();
-                PointsRecorder.Instance.AddPoints(run);
-                PointsRecorder.Instance.UpdateSaveData();
-                game.ShareScreenshot();
-                messages.Add(NativeShare.LastShare.text);
-            }
-            Assert.Equal(new[] { "New best! I scored 400 points!", "I scored 350 points! Total 1750" }, messages);
+                var messages = new System.Collections.Generic.List<string>();
+                foreach (int run in new[] { 400, 350 })
+                {
+                    PointsRecorder.Instance.Reset();
+                    PointsRecorder.Instance.AddPoints(run);
+                    PointsRecorder.Instance.UpdateSaveData();
+                    game.ShareScreenshot();
+                    messages.Add(NativeShare.LastShare.text);
+                }
+                Assert.Equal(new[] { "New best! I scored 400 points!", "I scored 350 points! Total 1750" }, messages);
+            });
         }
         finally
         {
-            instance.SetValue(null, kept);
             PointsRecorder.Instance.Reset();
+        }
+    }
+}
+
+/// <summary>Save helpers the test classes share: a save file's text, writing a file, and a save of the
+/// test's own swapped in for SaveData.Instance.</summary>
+static class Saves
+{
+    static readonly FieldInfo Instance = typeof(SaveData).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static);
+
+    public static string Text(int highScore, int version, DateTime time)
+    {
+        return "{\"@type\":\"SaveData\",\"HighScore\":" + highScore + ",\"lastSaveVersion\":" + version
+            + ",\"serialisedLastSaveTime\":" + time.ToBinary() + "}";
+    }
+
+    public static void Write(string path, string text)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, text);
+    }
+
+    /// <summary>Runs body with data as SaveData.Instance, then puts the one it replaced back.</summary>
+    public static void With(SaveData data, Action body)
+    {
+        object kept = Instance.GetValue(null);
+        try
+        {
+            Instance.SetValue(null, data);
+            body();
+        }
+        finally
+        {
+            Instance.SetValue(null, kept);
         }
     }
 }

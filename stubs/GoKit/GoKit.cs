@@ -234,35 +234,15 @@ public class GoTween : AbstractGoTween
 }
 
 /// <summary>
-/// Runs every live tween once a frame, from a hidden object kept across scene loads.
+/// Starts tweens; each live one is run once a frame by the stand-ins' hidden driver.
 /// </summary>
-public class Go : MonoBehaviour
+public static class Go
 {
-    static Go instance;
-    readonly List<AbstractGoTween> tweens = new List<AbstractGoTween>();
-
     public static GoTween to(object target, float duration, GoTweenConfig config)
     {
-        if (instance == null)
-        {
-            GameObject host = new GameObject("GoKit");
-            DontDestroyOnLoad(host);
-            instance = host.AddComponent<Go>();
-        }
         GoTween tween = new GoTween(target, duration, config);
-        instance.tweens.Add(tween);
+        StandInFrames.EveryFrame(tween.Step);
         return tween;
-    }
-
-    void Update()
-    {
-        foreach (AbstractGoTween tween in tweens.ToArray())
-        {
-            if (tween.Step())
-            {
-                tweens.Remove(tween);
-            }
-        }
     }
 }
 

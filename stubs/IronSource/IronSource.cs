@@ -2,7 +2,6 @@
 // available; showing one raises the SDK's events on the following frames (one per frame), as the service would.
 using System;
 using UnityEngine;
-using UnityEngine.Purchasing;
 
 public sealed class IronSource
 {

@@ -126,10 +126,12 @@ namespace UnityEngine
                         animator = this,
                         method = e.method,
                         unscaledTime = e.unscaledTime,
-                        due = (e.unscaledTime ? Time.unscaledTime : Time.time) + e.delay,
+                        due = Now(e.unscaledTime) + e.delay,
                         frame = Time.frameCount
                     });
         }
+
+        private static float Now(bool unscaledTime) { return unscaledTime ? Time.unscaledTime : Time.time; }
 
         // Sends the clip events that are due, never in the frame they were scheduled in; an event whose
         // animator is destroyed, disabled or inactive when it is due is dropped.
@@ -137,7 +139,7 @@ namespace UnityEngine
         {
             foreach (Pending p in pending.ToArray())
             {
-                if (p.animator != null && (p.frame >= Time.frameCount || (p.unscaledTime ? Time.unscaledTime : Time.time) + 1e-4f < p.due)) continue;
+                if (p.animator != null && (p.frame >= Time.frameCount || Now(p.unscaledTime) + 1e-4f < p.due)) continue;
                 pending.Remove(p);
                 if (p.animator != null && p.animator.isActiveAndEnabled) EngineHost.Send(p.animator.gameObject, p.method, null);
             }

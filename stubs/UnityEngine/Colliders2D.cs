@@ -123,20 +123,11 @@ namespace UnityEngine
             }
         }
 
-        internal Vector2 Scale
-        {
-            get
-            {
-                Vector3 s = transform.lossyScale;
-                return new Vector2(Math.Abs(s.x), Math.Abs(s.y));
-            }
-        }
-
         internal Shape2D WorldShape()
         {
             Vector3 p = transform.position;
             Vector3 s = transform.lossyScale;
-            Shape2D shape = LocalShape(Scale);
+            Shape2D shape = LocalShape(new Vector2(Math.Abs(s.x), Math.Abs(s.y)));
             shape.cx = p.x + offset.x * s.x;
             shape.cy = p.y + offset.y * s.y;
             return shape;

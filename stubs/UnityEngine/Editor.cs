@@ -31,9 +31,9 @@ namespace UnityEngine
         public WWW(string url)
         {
             this.url = url;
-            string path = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? url.Substring(7) : url;
-            m_Text = !url.Contains("://") || url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)
-                ? (File.Exists(path) ? File.ReadAllText(path) : "") : "";
+            bool file = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase);
+            string path = file ? url.Substring(7) : url;
+            m_Text = (file || !url.Contains("://")) && File.Exists(path) ? File.ReadAllText(path) : "";
         }
 
         public string url { get; private set; }

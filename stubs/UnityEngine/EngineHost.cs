@@ -55,7 +55,7 @@ namespace UnityEngine
         public static void Pause(bool paused)
         {
             foreach (MonoBehaviour mb in behaviours.ToArray())
-                if (!mb.objDestroyed && mb.lcAwoken && mb.go.activeInHierarchy && mb.go.IsLive) Call(mb, "OnApplicationPause", paused);
+                if (!mb.objDestroyed && mb.lcAwoken && mb.go.InScene) Call(mb, "OnApplicationPause", paused);
         }
 
         public static GameObject NewPrefab(string name)
@@ -89,7 +89,7 @@ namespace UnityEngine
                 {
                     RunMessage("FixedUpdate");
                     Hook(() => Physics2D.Simulate(Time.deltaTime));
-                    Scheduler.RunFixed();
+                    Scheduler.RunReady(Scheduler.Fixed);
                 }
                 phase = 4;
                 RunStarts();
@@ -100,7 +100,7 @@ namespace UnityEngine
                 Hook(Animator.UpdateEvents);
                 Hook(Renderer.UpdateVisibility);
                 phase = 7;
-                Scheduler.RunEndOfFrame();
+                Scheduler.RunReady(Scheduler.EndOfFrame);
                 RunDestroys();
                 phase = 8;
                 Input.taps.Clear();
@@ -179,7 +179,7 @@ namespace UnityEngine
         {
             var r = new List<T>();
             foreach (Component c in components)
-                if (c is T t && !c.objDestroyed && c.go.activeInHierarchy && c.go.IsLive) r.Add(t);
+                if (c is T t && !c.objDestroyed && c.go.InScene) r.Add(t);
             return r;
         }
 
@@ -255,11 +255,7 @@ namespace UnityEngine
             c.objDying = true;
             if (c is MonoBehaviour mb)
             {
-                if (mb.lcEnabled)
-                {
-                    mb.lcEnabled = false;
-                    Call(mb, "OnDisable", null);
-                }
+                Disable(mb);
                 if (mb.lcAwoken) Call(mb, "OnDestroy", null);
             }
             c.go.comps.Remove(c);
@@ -277,11 +273,7 @@ namespace UnityEngine
             }
             foreach (GameObject x in list)
                 foreach (Component c in x.comps.ToArray())
-                    if (c is MonoBehaviour mb && mb.lcEnabled)
-                    {
-                        mb.lcEnabled = false;
-                        Call(mb, "OnDisable", null);
-                    }
+                    if (c is MonoBehaviour mb) Disable(mb);
             foreach (GameObject x in list)
                 foreach (Component c in x.comps.ToArray())
                     if (c is MonoBehaviour mb && mb.lcAwoken) Call(mb, "OnDestroy", null);
@@ -293,6 +285,13 @@ namespace UnityEngine
                 foreach (Component c in x.comps) Kill(c);
                 x.objDestroyed = true;
             }
+        }
+
+        static void Disable(MonoBehaviour mb)
+        {
+            if (!mb.lcEnabled) return;
+            mb.lcEnabled = false;
+            Call(mb, "OnDisable", null);
         }
 
         static void Kill(Component c)
@@ -358,7 +357,7 @@ namespace UnityEngine
 
         internal static void Send(GameObject go, string message, object arg)
         {
-            if ((object)go == null || go.objDestroyed || !go.activeInHierarchy || !go.IsLive) return;
+            if ((object)go == null || !go.InScene) return;
             foreach (Component c in go.comps.ToArray())
                 if (c is MonoBehaviour mb && !mb.objDestroyed) Call(mb, message, arg);
         }

@@ -50,6 +50,9 @@ namespace UnityEngine
             }
         }
 
+        // A live scene object, active in the hierarchy.
+        internal bool InScene { get { return activeInHierarchy && IsLive; } }
+
         public Transform transform { get { return tr; } }
 
         public GameObject gameObject { get { return this; } }

@@ -168,11 +168,11 @@ namespace UnityEngine
                 }
         }
 
-        // Phase 3: WaitForFixedUpdate.
-        internal static void RunFixed()
+        // Phase 3 (Fixed) and phase 7 (EndOfFrame): coroutines waiting for that point of the frame.
+        internal static void RunReady(int wait)
         {
             foreach (Coroutine c in running.ToArray())
-                if (!c.done && c.wait == Fixed && Time.frameCount >= c.readyFrame) Step(c);
+                if (!c.done && c.wait == wait && Time.frameCount >= c.readyFrame) Step(c);
         }
 
         // Phase 5: due invokes, then coroutines waiting a frame or for seconds.
@@ -189,13 +189,6 @@ namespace UnityEngine
                 if (c.done || Time.frameCount <= c.yieldFrame) continue;
                 if (c.wait == NextFrame || (c.wait == Seconds && Time.Due(c.until))) Step(c);
             }
-        }
-
-        // Phase 7: WaitForEndOfFrame.
-        internal static void RunEndOfFrame()
-        {
-            foreach (Coroutine c in running.ToArray())
-                if (!c.done && c.wait == EndOfFrame && Time.frameCount >= c.readyFrame) Step(c);
         }
     }
 }

@@ -60,7 +60,7 @@ namespace UnityEngine
         public static Object FindObjectOfType(Type type)
         {
             foreach (Component c in EngineHost.components)
-                if (type.IsInstanceOfType(c) && !c.objDestroyed && c.go.activeInHierarchy && c.go.IsLive) return c;
+                if (type.IsInstanceOfType(c) && !c.objDestroyed && c.go.InScene) return c;
             return null;
         }
 
@@ -263,15 +263,7 @@ namespace UnityEngine
                 rt.position = pos;
                 rt.rotation = rot;
             }
-            else if ((object)parent == null || worldStays)
-            {
-                Vector3 p = st.position, s = st.lossyScale, ps = (object)parent == null ? Vector3.one : parent.lossyScale;
-                Quaternion r = st.rotation;
-                rt.SetParentRaw(parent);
-                rt.position = p;
-                rt.rotation = r;
-                rt.localScale = new Vector3(Transform.Div(s.x, ps.x), Transform.Div(s.y, ps.y), Transform.Div(s.z, ps.z));
-            }
+            else if ((object)parent == null || worldStays) rt.SetParentWorld(parent, st.position, st.rotation, st.lossyScale);
             else rt.SetParentRaw(parent);
             EngineHost.Refresh(root);
             return map[original];

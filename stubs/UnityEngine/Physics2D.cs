@@ -164,12 +164,17 @@ namespace UnityEngine
 
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+        private static void CheckLayers(int layer1, int layer2)
         {
             if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31)
             {
                 throw new ArgumentOutOfRangeException("layer1", "Layer numbers must be between 0 and 31.");
             }
+        }
+
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore)
+        {
+            CheckLayers(layer1, layer2);
             if (ignore)
             {
                 s_Ignore[layer1] |= 1 << layer2;
@@ -184,10 +189,7 @@ namespace UnityEngine
 
         public static bool GetIgnoreLayerCollision(int layer1, int layer2)
         {
-            if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31)
-            {
-                throw new ArgumentOutOfRangeException("layer1", "Layer numbers must be between 0 and 31.");
-            }
+            CheckLayers(layer1, layer2);
             return (s_Ignore[layer1] & (1 << layer2)) != 0;
         }
 

@@ -221,33 +221,4 @@ namespace UnityEngine.Purchasing
             StandInFrames.Later(() => callback(true));
         }
     }
-
-    // Runs the stand-in services' answers on later frames, one step per frame, from a hidden persistent object.
-    sealed class StandInFrames : MonoBehaviour
-    {
-        static StandInFrames driver;
-        static readonly Queue<Action> steps = new Queue<Action>();
-
-        internal static void Later(params Action[] actions)
-        {
-            if (driver == null)
-            {
-                GameObject go = new GameObject("Services stand-in");
-                Object.DontDestroyOnLoad(go);
-                driver = go.AddComponent<StandInFrames>();
-            }
-            foreach (Action action in actions)
-            {
-                steps.Enqueue(action);
-            }
-        }
-
-        void Update()
-        {
-            if (steps.Count > 0)
-            {
-                steps.Dequeue()();
-            }
-        }
-    }
 }

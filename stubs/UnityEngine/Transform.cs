@@ -15,7 +15,7 @@ namespace UnityEngine
 
         internal Transform() { }
 
-        internal static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
+        static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
         public Transform parent { get { return parentT; } set { SetParent(value, true); } }
 
@@ -26,17 +26,19 @@ namespace UnityEngine
             if ((object)p == (object)parentT) return;
             for (Transform t = p; (object)t != null; t = t.parentT)
                 if ((object)t == this) return;
-            Vector3 wp = position, ws = lossyScale;
-            Quaternion wr = rotation;
-            SetParentRaw(p);
-            if (worldPositionStays)
-            {
-                position = wp;
-                rotation = wr;
-                Vector3 ps = (object)p == null ? Vector3.one : p.lossyScale;
-                localScl = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
-            }
+            if (worldPositionStays) SetParentWorld(p, position, rotation, lossyScale);
+            else SetParentRaw(p);
             EngineHost.Refresh(go);
+        }
+
+        // Parents under p, then takes the world pose wp, wr, ws.
+        internal void SetParentWorld(Transform p, Vector3 wp, Quaternion wr, Vector3 ws)
+        {
+            SetParentRaw(p);
+            position = wp;
+            rotation = wr;
+            Vector3 ps = (object)p == null ? Vector3.one : p.lossyScale;
+            localScl = new Vector3(Div(ws.x, ps.x), Div(ws.y, ps.y), Div(ws.z, ps.z));
         }
 
         internal void SetParentRaw(Transform p)
