@@ -15,18 +15,27 @@ public class SceneJobTests
 {
     static void Frames(float seconds, bool tapping = false)
     {
-        for (int i = 0; i < Mathf.RoundToInt(seconds * 60f); i++)
+        FramesUntil(() => false, tapping, Mathf.RoundToInt(seconds * 60f));
+    }
+
+    /// <summary>Runs frames (tapping left and right in turn if tapping) until done() or max frames; returns the frames run.</summary>
+    static int FramesUntil(Func<bool> done, bool tapping, int max = 600, Action eachFrame = null)
+    {
+        int i = 0;
+        for (; i < max && !done(); i++)
         {
+            eachFrame?.Invoke();
             if (tapping && i % 13 == 0)
             {
                 EngineHost.Tap(new Vector2(Screen.width * (i % 26 == 0 ? 0.25f : 0.75f), Screen.height * 0.5f));
             }
             EngineHost.Frame(1f / 60f);
         }
+        return i;
     }
 
     /// <summary>Loads the scene on a fresh save, plays and starts a run, then runs the test; statics are put back after.</summary>
-    static void InRun(Action test)
+    static void InRun(Action test, Action beforePlay = null)
     {
         string dataPath = EngineHost.DataPath;
         EngineHost.DataPath = Path.Combine(Path.GetTempPath(), "scene-jobs-" + Guid.NewGuid().ToString("N"));
@@ -35,9 +44,11 @@ public class SceneJobTests
         {
             Saves.With(null, () =>
             {
+                Time.timeScale = 1f;
                 GameScene.Register();
                 SceneManager.LoadScene(GameScene.Name);
                 Frames(1f);
+                beforePlay?.Invoke();
                 GameObject.Find("Play").GetComponent<Button>().onClick.Invoke();
                 Frames(5f);
                 Frames(0.7f, true);
@@ -49,6 +60,71 @@ public class SceneJobTests
         {
             EngineHost.DataPath = dataPath;
         }
+    }
+
+    /// <summary>Gives the live player its own clip for each sounded death, so the clip tells the cause.</summary>
+    static PlayerController WithOwnDeathClips(PlayerController player)
+    {
+        foreach (string cause in new[] { "Coral", "Jelly", "Bomb" })
+        {
+            typeof(PlayerController).GetField("playerDeath_" + cause).SetValue(player, AudioClip.Create(cause, 1, 1, 1000, false));
+        }
+        return player;
+    }
+
+    /// <summary>Puts the level's hazard prefab (a section's coral or shooter enemy, the level crab) with its killing part on the player, raised by up.</summary>
+    static KillPlayerOnCollide PutOn(PlayerController player, string name, float up = 0f)
+    {
+        var sections = GameObject.Find("SectionSpawner").GetComponent<oldSectionCreator>().Stages.SelectMany(s => s.Sections);
+        GameObject prefab = name == "Coral" ? sections.SelectMany(s => s.GetComponentsInChildren<Spawnable>()).First().myPrefab.gameObject
+            : name == "Crab" ? GameObject.Find("Crabzy").GetComponent<EnemyPoint>().enemyPrefab
+            : sections.SelectMany(s => s.GetComponentsInChildren<ShooterTriggerStay>()).First(s => s.enemyPrefab.name == name).enemyPrefab;
+        Vector3 part = prefab.GetComponentInChildren<KillPlayerOnCollide>().transform.position - prefab.transform.position;
+        return UnityEngine.Object.Instantiate(prefab, player.transform.position + Vector3.up * up - part, Quaternion.identity)
+            .GetComponentInChildren<KillPlayerOnCollide>();
+    }
+
+    [Fact]
+    public void Hazards_KillByTheirOwnCause_AndAShieldTakesOneHitThenGivesAGracePeriod()
+    {
+        foreach (string cause in new[] { "Coral", "Crab", "Jelly", "Bomb", "Fall" })
+        {
+            InRun(() =>
+            {
+                PlayerController player = WithOwnDeathClips(PlayerController.Instance);
+                KillPlayerOnCollide hazard = cause == "Fall" ? null : PutOn(player, cause, cause == "Bomb" ? 0.5f : 0f);
+                int frames = FramesUntil(() => player.IsDead, cause != "Fall", 600, () =>
+                {
+                    if (cause == "Bomb" && hazard != null) hazard.transform.position = player.transform.position + Vector3.up * 0.5f;
+                });
+                Assert.True(player.IsDead, cause + " kills");
+                object clip = cause == "Crab" || cause == "Fall" ? null : typeof(PlayerController).GetField("playerDeath_" + cause).GetValue(player);
+                Assert.Same(clip, player.playerDeathSound.clip);
+                Assert.True((cause == "Fall") == (player.transform.position.y < -2f), cause + " dies at y " + player.transform.position.y);
+                Assert.True(cause != "Coral" || hazard.shatter.hasShattered, "the coral shatters");
+                Assert.True(cause != "Bomb" || frames > 90, "the bomb warns before it explodes: " + frames + " frames");
+                Frames(0.5f);
+                Assert.True(cause != "Bomb" || hazard == null, "the exploded bomb is gone");
+            });
+        }
+
+        InRun(() =>
+        {
+            PlayerController player = WithOwnDeathClips(PlayerController.Instance);
+            Assert.True(player.HasShield);
+            PutOn(player, "Jelly");
+            Frames(0.1f);
+            Assert.True(!player.IsDead && !player.HasShield && player.IsGracePeriodActive, "the shield takes the hit");
+            KillPlayerOnCollide coral = PutOn(player, "Coral");
+            Frames(0.1f);
+            Assert.True(!player.IsDead && !coral.shatter.hasShattered, "a hit in the grace period is ignored");
+            int grace = FramesUntil(() => !player.IsGracePeriodActive, true);
+            Assert.InRange(grace, 100, 120);
+            PutOn(player, "Jelly");
+            FramesUntil(() => player.IsDead, true, 30);
+            Assert.True(player.IsDead, "after the grace period a hit kills");
+            Assert.Same(player.playerDeath_Jelly, player.playerDeathSound.clip);
+        }, () => ShieldManager.Instance.ActivateShield());
     }
 
     [Fact]
@@ -65,10 +141,7 @@ public class SceneJobTests
             Assert.True(GameObject.Find("SpecialMeter") != null, "the special meter shows");
             Assert.Same(MusicManager.Instance.musicTrack_Special, MusicManager.Instance.musicSource.clip);
 
-            var jelly = (ShooterTriggerStay)GameObject.Find("SectionSpawner").GetComponent<oldSectionCreator>().Stages
-                .SelectMany(s => s.Sections).SelectMany(s => s.GetComponentsInChildren<ShooterTriggerStay>())
-                .First(s => s.enemyPrefab.name == "Jelly");
-            GameObject enemy = UnityEngine.Object.Instantiate(jelly.enemyPrefab, player.transform.position, Quaternion.identity);
+            GameObject enemy = PutOn(player, "Jelly").gameObject;
             Frames(0.2f, true);
             Assert.True(enemy.GetComponent<SpecialDie>().IsDead, "an enemy touching the special player dies");
             Assert.False(player.IsDead);
