@@ -40,7 +40,7 @@ public class FirebaseManager : MonoBehaviour
         }
         _instance = this;
         DontDestroyOnLoad(gameObject);
-        LoadedData = UserData.GetRawJsonValue();
+        LoadedData = UserData.GetValueAsync().Result.GetRawJsonValue();
     }
 
     public void SaveData(string json)

@@ -637,6 +637,7 @@ public class LevelManager : MonoBehaviour
     IEnumerator DeathSequence(bool isFakeDeath = false, bool skip = false, bool cancelled = false)
     {
         Debug.Log("Skip? " + skip + "  Cancelled? " + cancelled);
+        PlayerController dyingPlayer = player;
         if (skip)
         {
             cancelled = false;
@@ -706,9 +707,9 @@ public class LevelManager : MonoBehaviour
 
             yield return new WaitForSeconds(4.0f);
 
-            if (player != null)
+            if (dyingPlayer != null)
             {
-                Destroy(player.gameObject);
+                Destroy(dyingPlayer.gameObject);
             }
         }
     }

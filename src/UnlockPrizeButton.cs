@@ -23,9 +23,7 @@ public class UnlockPrizeButton : MonoBehaviour {
     #endregion
 
     void Update() {
-        if (!_enable) {
-            SetText();
-        }
+        SetText();
         _myButton.interactable = _enable;
     }
 

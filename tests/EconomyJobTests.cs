@@ -106,7 +106,7 @@ public class EconomyJobTests
     }
 
     [Fact]
-    public void PrizeMachine_SpinsUnlockThenDuplicate_CostsClams_RefusedWhenShort()
+    public void PrizeMachine_SpinsUnlockThenDuplicate_CostsClams_PrizeOffWhenShort()
     {
         var host = Returning("gamesPlayed:2", "totalStars:800");
         var c = new List<string>(PlayRun());
@@ -115,8 +115,8 @@ public class EconomyJobTests
             c.AddRange(new[] { "click Prize", "wait 2", "click Spin", "wait 12", "click StoreClose", "wait 3" });
         }
         string output = host.Run(c.ToArray());
-        Assert.Contains("[Gacha Machine] Not enough stars!?", output);
-        Assert.Single(Regex.Matches(output, "no active object named StoreClose"));
+        Assert.Single(Regex.Matches(output, "Prize is not interactable"));
+        Assert.DoesNotContain("Not enough stars", output);
         Assert.Equal(800 + RunClams(output) - 750, int.Parse(Field(host.Save, "totalStars")));
         Assert.Equal(3, Regex.Matches(Field(host.Save, "characterUnlocks"), ":true").Count);
         Assert.Equal("1", Field(host.Save, "wheelDuplicateCount"));

@@ -157,11 +157,13 @@ public class RunJobTests
     [Fact]
     public void ReplayStartsANewRunStraightAway_HomeWaitsOnTheMenu()
     {
-        string[] game = { "tap left", "wait 0.3", "key P", "key P", "wait 9" };
+        // Replay comes before the last run's player is removed, which must not take the new one.
+        string[] game = { "tap left", "wait 0.3", "key P", "key P", "wait 6" };
         string output = new HostRun().Run(Cmds("wait 1", "click Play", "wait 5", game, "click Replay", "wait 5", game,
             "click Home", "wait 5", "key Escape", "wait 1"));
 
         Assert.Equal(2, Count(output, "MakePlayer"));
+        Assert.Equal(2, Count(output, "[Analytics] GameOver"));
         Assert.True(output.LastIndexOf("MakePlayer") < output.IndexOf("> click Home"));
         Assert.Contains("Application.Quit", output.Substring(output.IndexOf("> key Escape")));
     }

@@ -30,11 +30,11 @@ namespace Firebase.Database
             return new DatabaseReference(path.Length == 0 ? pathString : path + "/" + pathString);
         }
 
-        // The stored text at this path, or null when nothing is stored.
-        public string GetRawJsonValue()
+        // A read of this path: a snapshot of the stored text, read at once.
+        public Task<DataSnapshot> GetValueAsync()
         {
             string file = FilePath();
-            return File.Exists(file) ? File.ReadAllText(file) : null;
+            return Task.FromResult(new DataSnapshot(File.Exists(file) ? File.ReadAllText(file) : null));
         }
 
         public Task SetRawJsonValueAsync(string json)
@@ -60,6 +60,22 @@ namespace Firebase.Database
                 root = Path.Combine(Application.persistentDataPath, "cloud");
             }
             return Path.Combine(root, Path.Combine(path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries)), "value.json");
+        }
+    }
+
+    public sealed class DataSnapshot
+    {
+        readonly string json;
+
+        internal DataSnapshot(string json)
+        {
+            this.json = json;
+        }
+
+        // The stored text, or null when nothing is stored.
+        public string GetRawJsonValue()
+        {
+            return json;
         }
     }
 }
