@@ -1,7 +1,6 @@
 // Stand-in for Google Play Games sign-in and leaderboards: the local user always signs in (synchronously);
-// reported scores are kept per board in PlayGamesPlatform.ReportedScores; the leaderboard UI is a log line.
+// reported scores and the leaderboard UI are log lines.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SocialPlatforms;
 
@@ -9,9 +8,6 @@ namespace GooglePlayGames
 {
     public class PlayGamesPlatform : ISocialPlatform
     {
-        // Every score reported, per board id, in order.
-        public static readonly Dictionary<string, List<long>> ReportedScores = new Dictionary<string, List<long>>();
-
         static PlayGamesPlatform instance;
         readonly LocalUser user = new LocalUser();
 
@@ -32,12 +28,6 @@ namespace GooglePlayGames
 
         public void ReportScore(long score, string board, Action<bool> callback)
         {
-            List<long> scores;
-            if (!ReportedScores.TryGetValue(board, out scores))
-            {
-                ReportedScores[board] = scores = new List<long>();
-            }
-            scores.Add(score);
             Debug.Log("[Leaderboard stand-in] reported " + score + " to " + board);
             if (callback != null)
             {

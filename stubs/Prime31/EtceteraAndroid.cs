@@ -1,5 +1,5 @@
 // Stand-in for the Prime31 Etcetera plugin (native alerts and local notifications): nothing is shown on a device;
-// each alert and notification is logged and kept in a public list.
+// each alert and notification is logged, and the notifications are kept in a public list.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -28,14 +28,11 @@ namespace Prime31
 
     public static class EtceteraAndroid
     {
-        // Every alert shown, as "<title>: <message>".
-        public static readonly List<string> Alerts = new List<string>();
         // The notifications scheduled and not cancelled.
         public static readonly List<AndroidNotificationConfiguration> Notifications = new List<AndroidNotificationConfiguration>();
 
         public static void showAlert(string title, string message, string positiveButton)
         {
-            Alerts.Add(title + ": " + message);
             Debug.Log("[Alert] " + title + ": " + message);
         }
 

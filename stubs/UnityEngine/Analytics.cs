@@ -1,4 +1,4 @@
-// Stand-in for Unity Analytics: nothing is sent; each custom event is logged and kept in Analytics.Events.
+// Stand-in for Unity Analytics: nothing is sent; each custom event is logged.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -7,9 +7,6 @@ namespace UnityEngine.Analytics
 {
     public static class Analytics
     {
-        // Every custom event, as logged after "[Analytics] ".
-        public static readonly List<string> Events = new List<string>();
-
         public static void CustomEvent(string customEventName, IDictionary<string, object> eventData)
         {
             List<string> pairs = new List<string>();
@@ -21,7 +18,6 @@ namespace UnityEngine.Analytics
                 }
             }
             string line = customEventName + " {" + string.Join(", ", pairs) + "}";
-            Events.Add(line);
             Debug.Log("[Analytics] " + line);
         }
     }

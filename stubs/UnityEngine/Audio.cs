@@ -67,9 +67,6 @@ namespace UnityEngine.Audio
 
     public class AudioMixerSnapshot : Object
     {
-        // Stand-in: the snapshot last transitioned to.
-        public static AudioMixerSnapshot Last { get; private set; }
-
-        public void TransitionTo(float timeToReach) { Last = this; }
+        public void TransitionTo(float timeToReach) { }
     }
 }

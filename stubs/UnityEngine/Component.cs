@@ -11,7 +11,7 @@ namespace UnityEngine
 
         public Transform transform { get { return go.tr; } }
 
-        public string tag { get { return go.tag; } set { go.tag = value; } }
+        public string tag { get { return go.tag; } }
 
         public bool CompareTag(string tag) { return go.CompareTag(tag); }
 

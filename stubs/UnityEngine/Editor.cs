@@ -24,25 +24,19 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : IDisposable
+    public class WWW
     {
         readonly string m_Text;
 
         public WWW(string url)
         {
-            this.url = url;
             bool file = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase);
             string path = file ? url.Substring(7) : url;
             m_Text = (file || !url.Contains("://")) && File.Exists(path) ? File.ReadAllText(path) : "";
         }
 
-        public string url { get; private set; }
         public bool isDone { get { return true; } }
         public string text { get { return m_Text; } }
-
-        public void Dispose()
-        {
-        }
     }
 }
 
@@ -56,12 +50,5 @@ namespace UnityEngine
 
 namespace UnityEngine.Serialization
 {
-    // Imported by src; the attribute renames a serialized field in the editor.
-    [AttributeUsage(AttributeTargets.Field)]
-    public class FormerlySerializedAsAttribute : Attribute
-    {
-        public FormerlySerializedAsAttribute(string oldName)
-        {
-        }
-    }
+    // Imported by src, which uses nothing in it.
 }

@@ -47,7 +47,7 @@ namespace UnityEngine
 
         public static void Tap(Vector2 screenPosition)
         {
-            Input.taps.Add(new Touch { phase = TouchPhase.Began, position = screenPosition, fingerId = Input.taps.Count });
+            Input.taps.Add(new Touch { phase = TouchPhase.Began, position = screenPosition });
         }
 
         public static void Key(KeyCode key) { Input.keys.Add(key); }

@@ -29,7 +29,7 @@ namespace UnityEngine
 
         [SerializeField] int m_Mask;
 
-        public int value { get { return m_Mask; } set { m_Mask = value; } }
+        public int value { get { return m_Mask; } }
 
         public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
 

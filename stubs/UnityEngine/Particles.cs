@@ -32,7 +32,7 @@ namespace UnityEngine
 
             internal MainModule(ParticleSystem ps) { this.ps = ps; }
 
-            public float duration { get { return ps.duration; } set { ps.duration = value; } }
+            public float duration { get { return ps.duration; } }
             public MinMaxCurve startSize { get { return ps.startSize; } set { ps.startSize = value; } }
         }
 

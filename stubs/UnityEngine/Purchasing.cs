@@ -1,6 +1,6 @@
 // Stand-in for Unity IAP (billing): no store exists here. Initialize answers on the next frame with the products it
 // was given (available, unowned, "$0.99"); every purchase is answered unpaid (OnPurchaseFailed, PurchasingUnavailable)
-// on the next frame; restoring finds nothing. Only a test's own UnityPurchasing.TestPays = true makes purchases pay.
+// on the next frame; restoring finds nothing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -136,7 +136,7 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition { get; private set; }
         public ProductMetadata metadata { get; private set; }
         public bool availableToPurchase { get { return true; } }
-        public string receipt { get; internal set; }
+        public string receipt { get; }
         public bool hasReceipt { get { return !string.IsNullOrEmpty(receipt); } }
 
         internal Product(ProductDefinition definition, ProductMetadata metadata)
@@ -163,19 +163,11 @@ namespace UnityEngine.Purchasing
 
     public class PurchaseEventArgs
     {
-        public Product purchasedProduct { get; private set; }
-
-        internal PurchaseEventArgs(Product purchasedProduct)
-        {
-            this.purchasedProduct = purchasedProduct;
-        }
+        public Product purchasedProduct { get; }
     }
 
     public static class UnityPurchasing
     {
-        // Stand-in switch for tests only: when true, InitiatePurchase pays (ProcessPurchase with a receipt).
-        public static bool TestPays;
-
         public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
         {
             StandInStore store = new StandInStore(listener, new ProductCollection(builder.products.ToArray()));
@@ -197,18 +189,7 @@ namespace UnityEngine.Purchasing
 
         public void InitiatePurchase(Product product)
         {
-            if (UnityPurchasing.TestPays)
-            {
-                StandInFrames.Later(() =>
-                {
-                    product.receipt = "{\"Store\":\"GooglePlay\",\"TransactionID\":\"stand-in\",\"Payload\":\"" + product.definition.storeSpecificId + "\"}";
-                    listener.ProcessPurchase(new PurchaseEventArgs(product));
-                });
-            }
-            else
-            {
-                StandInFrames.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable));
-            }
+            StandInFrames.Later(() => listener.OnPurchaseFailed(product, PurchaseFailureReason.PurchasingUnavailable));
         }
 
         public T GetExtension<T>() where T : IStoreExtension

@@ -64,7 +64,6 @@ namespace UnityEngine.UI
                 if (targetGraphic == null) targetGraphic = GetComponent<Image>();
                 return targetGraphic as Image;
             }
-            set { targetGraphic = value; }
         }
 
         // No pointer is ever over a control here, so only Normal and Disabled occur.
