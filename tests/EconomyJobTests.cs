@@ -49,32 +49,31 @@ public class EconomyJobTests
     [Fact]
     public void MapGoalCrossed_OpensPickChest_ClamsSaved_PickAgainByAdGivesNewValues()
     {
-        var host = Returning("gamesPlayed:2", "totalPoints:299");
-        string output = null;
-        for (int tries = 0; tries < 3 && (output == null || Int(output, @"GameOver \{[^}]*points=(\d+)") == 0); tries++)
+        // The pick-again is offered only when the first pick missed the top prize: a run that took it is played again.
+        string output = null, save = null;
+        for (int tries = 0; tries < 5 && (output == null || !output.Contains("Pick Again?")); tries++)
         {
+            using var host = Returning("gamesPlayed:2", "totalPoints:299");
             output = host.Run(PlayRun("click ChestOne", "wait 3", "click PickChestClose", "wait 6", "click PickAgainAccept",
                 "wait 3", "click ChestOne", "wait 3", "click PickChestClose", "wait 6"));
+            save = host.Save;
         }
         Assert.Contains("AudioFade True", output);
+        Assert.Contains("Pick Again?", output);
         int clams = RunClams(output);
-        int[] values = { 50, 100, 250, 75, 150, 300 };
-        int won = int.Parse(Field(host.Save, "totalStars")) - clams;
-        Assert.Contains(won, values);
-        if (output.Contains("Pick Again?"))
-        {
-            int first = Int(output, @"ShowAd \{[^}]*coins=(\d+), type=PickAgain") - clams;
-            Assert.Contains(first, values);
-            Assert.NotEqual(first, won);
-            Assert.Equal("1", Field(host.Save, "adsWatched"));
-        }
+        int first = Int(output, @"ShowAd \{[^}]*coins=(\d+), type=PickAgain") - clams;
+        int won = int.Parse(Field(save, "totalStars")) - clams;
+        int[] low = { 50, 100, 250 }, high = { 75, 150, 300 };
+        Assert.Contains(first, new[] { 50, 100, 75, 150 });
+        Assert.Contains(won, low.Contains(first) ? high : low);
+        Assert.Equal("1", Field(save, "adsWatched"));
         Assert.True(output.LastIndexOf("~~~next rateus") > output.IndexOf("AudioFade True"));
     }
 
     [Fact]
     public void Offers_FreeGiftAcceptedOpensTheChest_ThenSpinWheelOfferedWhenAffordable_Cancelled()
     {
-        var host = Returning();
+        using var host = Returning();
         string first = host.Run(PlayRun("click Offer_FreeGift_Accept", "wait 3", "click ChestOpen", "wait 5", "click ChestClose", "wait 3"));
         Assert.Contains("OFFER: Adding Special FreeGift", first);
         Assert.Equal(((int)OfferPanelTypes.FreeGift).ToString(), Field(host.Save, "lastSpecialOffer"));
@@ -90,7 +89,7 @@ public class EconomyJobTests
     [Fact]
     public void Store_BrowsesChargesNoClams_PlaysAsAnUnlockedCharacter()
     {
-        var host = Returning("gamesPlayed:2", "totalStars:600", "characterUnlocks:{\"Pacific\":true,\"Kraken\":true}");
+        using var host = Returning("gamesPlayed:2", "totalStars:600", "characterUnlocks:{\"Pacific\":true,\"Kraken\":true}");
         string output = host.Run("wait 1", "click Store", "wait 2", "click StoreNext", "wait 1", "click StoreNext", "wait 1",
             "click StorePlay", "click StorePrev", "wait 1", "click StorePlay", "wait 3");
         Assert.Contains("no active object named StorePlay", output);
@@ -108,7 +107,7 @@ public class EconomyJobTests
     [Fact]
     public void PrizeMachine_SpinsUnlockThenDuplicate_CostsClams_PrizeOffWhenShort()
     {
-        var host = Returning("gamesPlayed:2", "totalStars:800");
+        using var host = Returning("gamesPlayed:2", "totalStars:800");
         var c = new List<string>(PlayRun());
         for (int i = 0; i < 4; i++)
         {
@@ -125,7 +124,7 @@ public class EconomyJobTests
     [Fact]
     public void FreeChest_CollectedOnce_DoubledByAd_NextTimeSavedAndKept()
     {
-        var host = Returning("gamesPlayed:2");
+        using var host = Returning("gamesPlayed:2");
         string output = host.Run(PlayRun("click Prize", "click FreeChest", "wait 2", "click ChestOpen", "wait 5",
             "click DoubleGiftAccept", "wait 4", "click ChestClose", "wait 3", "click FreeChest"));
         Assert.Contains("Prize is not interactable", output);
@@ -145,7 +144,7 @@ public class EconomyJobTests
     [Fact]
     public void Purchase_BillingUnpaid_AlertsAndGrantsNothing_RestoreFindsNothing()
     {
-        var host = Returning("totalStars:600");
+        using var host = Returning("totalStars:600");
         string output = host.Run("wait 1", "click Store", "wait 2", "click StoreNext", "wait 1", "click StoreBuy", "wait 2",
             "click StoreClose", "wait 2", "click Options", "wait 1", "click RestorePurchases", "wait 1", "click OptionsClose", "wait 1");
         Assert.Contains("Purchasing product asychronously: 'Robber'", output);
@@ -161,7 +160,7 @@ public class EconomyJobTests
     [Fact]
     public void Ads_RewardThroughStandInEvents_CountersSaved_InterstitialByTheSessionCadence()
     {
-        var host = Returning("gamesPlayed:2");
+        using var host = Returning("gamesPlayed:2");
         var c = new List<string>(PlayRun("click ShieldInfo", "wait 1", "click ShieldWatchAd", "wait 2", "click Replay", "wait 3"));
         for (int i = 0; i < 3; i++)
         {
@@ -181,7 +180,7 @@ public class EconomyJobTests
     [Fact]
     public void Shield_BoughtByAd_ActiveAcrossStarts_ButtonsOffWhileActive()
     {
-        var host = Returning();
+        using var host = Returning();
         var c = new List<string> { "wait 1", "click ShieldInfo", "wait 1", "click ShieldWatchAd", "wait 2", "click ShieldInfo" };
         c.AddRange(PlayRun());
         string first = host.Run(c.ToArray());

@@ -16,11 +16,10 @@ public class EconomyRuleTests
     static T Make<T>() where T : Component => new GameObject(typeof(T).Name).AddComponent<T>();
 
     [Fact]
-    public void FreeGift_RewardAndWaitGrowWithChestCount_TimeGateReadsTheSavedNextChest()
+    public void FreeGift_Reward250ForEveryChest_WaitGrowsWithChestCount_TimeGateReadsTheSavedNextChest()
     {
         var game = Make<GameManager>();
-        Assert.Equal(250, game.Reward_FreeGift(0));
-        Assert.Equal(250, game.Reward_FreeGift(9));
+        Assert.Equal(new[] { 250, 250 }, new[] { 0, 9 }.Select(game.Reward_FreeGift));
         Assert.Equal(new[] { 5, 10, 30, 60, 180, 360, 360 }, new[] { 1, 2, 3, 4, 5, 6, 12 }.Select(game.MinutesUntillNextChest));
 
         var data = new SaveData();
@@ -83,9 +82,10 @@ public class EconomyRuleTests
         {
             Make<GameManager>();
         }
-        var data = new SaveData { gamesPlayed = 2, TotalStars = 600 };
+        var data = new SaveData { gamesPlayed = 2 };
         Saves.With(data, () =>
         {
+            data.TotalStars = 600;
             var panels = Make<OfferPanels>();
             Offer Panel(OfferPanelTypes type, int priority)
             {

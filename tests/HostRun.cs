@@ -4,9 +4,9 @@ using System.IO;
 
 /// <summary>
 /// Runs the host (example/) as a user would: its own data folder, commands on standard input, and
-/// what it prints read back. Each run is a fresh process, as each start of the game is.
+/// what it prints read back. Each run is a fresh process, as each start of the game is. Disposing removes the folder.
 /// </summary>
-public sealed class HostRun
+public sealed class HostRun : IDisposable
 {
     static readonly string HostDll = Path.GetFullPath(Path.Combine(AppContext.BaseDirectory,
         "..", "..", "..", "..", "example", "bin", "Debug", "net10.0", "example.dll"));
@@ -16,6 +16,11 @@ public sealed class HostRun
     public HostRun()
     {
         Directory.CreateDirectory(DataDir);
+    }
+
+    public void Dispose()
+    {
+        Directory.Delete(DataDir, true);
     }
 
     public string SavePath => Path.Combine(DataDir, "Save", "PlayerDataFile.txt");

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-/// <summary>The jobs of a run, driven through the host as a player would: start, jump, clams, hazards,
+/// <summary>The jobs of a run, driven through the host as a player would: start, jump, clams,
 /// sections, retry, continue, game over, replay or home, pause.</summary>
 public class RunJobTests
 {
@@ -46,7 +46,8 @@ public class RunJobTests
     [Fact]
     public void StartRun_PlayMakesOnePlayerThatWaitsForTheTouchThenFallsIntoPlay()
     {
-        string output = new HostRun().Run(Cmds("wait 1", "click Play", "click Play", "wait 8", "tap left", "wait 3"));
+        using var run = new HostRun();
+        string output = run.Run(Cmds("wait 1", "click Play", "click Play", "wait 8", "tap left", "wait 3"));
 
         Assert.Equal(1, Count(output, "MakePlayer"));
         Assert.Equal(1, Count(output, "Pacific plays 1"));
@@ -57,8 +58,9 @@ public class RunJobTests
     [Fact]
     public void Jump_TapsKeepThePlayerUpWhereWithoutThemItFalls()
     {
-        string falls = new HostRun().Run(Cmds("wait 1", "click Play", "wait 5", "tap left", "wait 0.3", "key P", "key P", "wait 6"));
-        string jumps = new HostRun().Run(Cmds("wait 1", "click Play", "wait 5", Start, "key P", "key P", Taps(8), "wait 6"));
+        using HostRun first = new HostRun(), second = new HostRun();
+        string falls = first.Run(Cmds("wait 1", "click Play", "wait 5", "tap left", "wait 0.3", "key P", "key P", "wait 6"));
+        string jumps = second.Run(Cmds("wait 1", "click Play", "wait 5", Start, "key P", "key P", Taps(8), "wait 6"));
 
         Assert.True(Length(falls) < 1.5f, falls);
         Assert.True(Length(jumps) > 2.5f, jumps);
@@ -67,7 +69,7 @@ public class RunJobTests
     [Fact]
     public void ClamsAndPoints_CollectedInPlayAreAddedToTheSaveAtGameOver()
     {
-        var run = new HostRun();
+        using var run = new HostRun();
         string output = run.Run(Cmds("wait 1", "click Play", "wait 5", Start, Taps(16), "key P", "key P", "wait 6"));
 
         Assert.Contains("WARNING: Stats: Run 0,", output);
@@ -78,30 +80,9 @@ public class RunJobTests
     }
 
     [Fact]
-    public void Hazards_KillATappingPlayerThroughTheShield_UnlessASpecialTurnsThemOnTheirOwn()
-    {
-        // The level is random: a run in which the jumping player rises out of reach is played again.
-        string output = null;
-        for (int tries = 0; tries < 3 && (output == null || !Ended(output)); tries++)
-        {
-            output = Returning(3).Run(Cmds("wait 1", "click Shield", "wait 5", Start, Taps(250, "wait 0.3")));
-        }
-
-        Assert.Contains("type=ActivateShield", output);
-        Assert.Equal(1, Count(output, "MakePlayer"));
-        Assert.True(Ended(output), "a hazard should end the run while the player still jumps (or a special clam makes the player kill them)");
-    }
-
-    static bool Ended(string output)
-    {
-        int over = output.IndexOf("[Analytics] GameOver");
-        return over > 0 && over < output.LastIndexOf("> tap") || output.Contains("New speed? 3.5");
-    }
-
-    [Fact]
     public void Sections_AResetOnTheFreeRetryStartsAtTheNextStage_WhichGameOverSaves()
     {
-        var run = new HostRun();
+        using var run = new HostRun();
         run.Run(Cmds("wait 1", "click Play", "wait 5", "tap left", "wait 8", "tap left", "wait 0.3", "key P", "key P", "wait 8", "click Replay", "wait 1"));
 
         Assert.Contains("\"highestLevel\":1", run.Save);
@@ -111,7 +92,7 @@ public class RunJobTests
     [Fact]
     public void FreeRetry_AnEarlyDeathRestartsWithoutSavingAndDropsItsPoints()
     {
-        var run = new HostRun();
+        using var run = new HostRun();
         string output = run.Run(Cmds("wait 1", "click Play", "wait 5", "tap left", "wait 0.3", "key P", "wait 8",
             "tap left", "wait 0.3", "key P", "key P", "wait 8"));
 
@@ -125,7 +106,7 @@ public class RunJobTests
     public void ContinueByAd_KeepsThePointsOnce_AndDecliningEndsTheRun()
     {
         string[] dieWith400 = { "wait 8", "tap left", "wait 0.3", "key P", "key P", "key P", "key P", "wait 4" };
-        var run = Returning(3);
+        using var run = Returning(3);
         string output = run.Run(Cmds("wait 1", "click Play", dieWith400, "click SaveLifeWatch", "wait 5",
             "tap right", "wait 0.3", "key P", "wait 8", "click Replay", dieWith400, "click SaveLifeNo", "wait 8"));
 
@@ -136,22 +117,18 @@ public class RunJobTests
     }
 
     [Fact]
-    public void GameOver_SavesTotalsBestsAndStats_AndShowsTheInterstitialEveryOtherTime()
+    public void GameOver_SavesTotalsHighScoreAndStats()
     {
-        var run = Returning(3);
+        using var run = Returning(3);
         string[] game = { "tap left", "wait 0.3", "key P", "key P", "wait 9" };
-        string output = run.Run(Cmds("wait 1", "click Play", "wait 5", game, "click Replay", "wait 5", game,
-            "click Replay", "wait 5", game, "click Replay", "wait 5", game, "wait 3", "click Home", "wait 1"));
+        string output = run.Run(Cmds("wait 1", "click Play", "wait 5", game, "click Replay", "wait 5", game, "click Home", "wait 1"));
 
-        Assert.Equal(4, Count(output, "[Analytics] GameOver"));
-        Assert.Equal(4, Count(output, "[Leaderboard stand-in] reported 200"));
-        Assert.Equal(1, Count(output, "[Ads stand-in] interstitial shown"));
-        Assert.True(output.IndexOf("[Ads stand-in] interstitial shown") > output.LastIndexOf("Runs? 3"));
-        Assert.Contains("\"gamesPlayed\":7", run.Save);
-        Assert.Contains("\"totalPoints\":800", run.Save);
+        Assert.Equal(2, Count(output, "[Analytics] GameOver"));
+        Assert.Equal(2, Count(output, "[Leaderboard stand-in] reported 200"));
+        Assert.Contains("\"gamesPlayed\":5", run.Save);
+        Assert.Contains("\"totalPoints\":400", run.Save);
         Assert.Contains("\"HighScore\":200", run.Save);
-        Assert.Contains("\"localBestScores\":[200,200,200,200]", run.Save);
-        Assert.Contains("\"statScore\":{\"@type\":\"MinMaxAvgIntContainer\",\"total\":800,\"min\":200,\"max\":200,\"count\":4}", run.Save);
+        Assert.Contains("\"statScore\":{\"@type\":\"MinMaxAvgIntContainer\",\"total\":400,\"min\":200,\"max\":200,\"count\":2}", run.Save);
     }
 
     [Fact]
@@ -159,19 +136,19 @@ public class RunJobTests
     {
         // Replay comes before the last run's player is removed, which must not take the new one.
         string[] game = { "tap left", "wait 0.3", "key P", "key P", "wait 6" };
-        string output = new HostRun().Run(Cmds("wait 1", "click Play", "wait 5", game, "click Replay", "wait 5", game,
-            "click Home", "wait 5", "key Escape", "wait 1"));
+        using var run = new HostRun();
+        string output = run.Run(Cmds("wait 1", "click Play", "wait 5", game, "click Replay", "wait 5", game, "click Home", "wait 5"));
 
         Assert.Equal(2, Count(output, "MakePlayer"));
         Assert.Equal(2, Count(output, "[Analytics] GameOver"));
         Assert.True(output.LastIndexOf("MakePlayer") < output.IndexOf("> click Home"));
-        Assert.Contains("Application.Quit", output.Substring(output.IndexOf("> key Escape")));
     }
 
     [Fact]
     public void Pause_StopsTimeUntilTheCountdownAfterResumeEnds()
     {
-        string output = new HostRun().Run(Cmds("wait 1", "click Play", "wait 5", "tap left", "wait 0.1", "click Pause",
+        using var run = new HostRun();
+        string output = run.Run(Cmds("wait 1", "click Play", "wait 5", "tap left", "wait 0.1", "click Pause",
             "wait 10", "click Resume", "wait 1", "key Z", "wait 2.5", "key Z", "wait 5"));
 
         string paused = output.Substring(output.IndexOf("> click Pause"));

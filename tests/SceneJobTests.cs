@@ -34,7 +34,7 @@ public class SceneJobTests
         return i;
     }
 
-    /// <summary>Loads the scene on a fresh save, plays and starts a run, then runs the test; statics are put back after.</summary>
+    /// <summary>Loads the scene on a fresh save, plays and starts a run, then runs the test; statics are put back and the data folder removed after.</summary>
     static void InRun(Action test, Action beforePlay = null)
     {
         string dataPath = EngineHost.DataPath;
@@ -58,6 +58,7 @@ public class SceneJobTests
         }
         finally
         {
+            Directory.Delete(EngineHost.DataPath, true);
             EngineHost.DataPath = dataPath;
         }
     }
@@ -185,7 +186,7 @@ public class SceneJobTests
     [Fact]
     public void Share_ACapturedMomentShowsTheSharePanelAtGameOver_AndShareSendsTheScore()
     {
-        var run = new HostRun();
+        using var run = new HostRun();
         var commands = new[] { "wait 1", "click Play", "wait 5", "tap left", "wait 0.3", "tap right", "wait 0.33" }
             .Concat(Enumerable.Range(0, 150).SelectMany(i => new[] { i % 2 == 0 ? "tap right" : "tap left", "wait 0.22" }))
             .Concat(new[] { "wait 10", "click Share", "wait 1", "quit" });

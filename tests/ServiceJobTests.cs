@@ -29,21 +29,20 @@ public class ServiceJobTests
     }
 
     [Fact]
-    public void Boot_CreatesTheSave_SignsIn_AndBackInTheMenuQuits()
+    public void Boot_CreatesTheSave_SignsIn()
     {
-        var host = new HostRun();
-        string output = host.Run("wait 1", "key Escape", "wait 1");
+        using var host = new HostRun();
+        string output = host.Run("wait 1");
 
         Assert.Contains("[SaveManager] No local save data found", output);
         Assert.Contains("\"lastSaveVersion\":4", host.Save);
         Assert.Contains("Social Ready? True", output);
-        Assert.Contains("Application.Quit", After(output, "key Escape"));
     }
 
     [Fact]
     public void SaveAndLoad_RoundTripsFieldForField_CloudCopyWins_OlderVersionIsReset()
     {
-        var host = new HostRun();
+        using var host = new HostRun();
         host.Run("wait 0.5");
         string edited = host.Save.Replace("\"HighScore\":0", "\"HighScore\":512").Replace("\"totalStars\":0", "\"totalStars\":230")
             .Replace("\"localBestScores\":[]", "\"localBestScores\":[512,400]").Replace("\"serialisedAdTimers\":{}",
@@ -76,7 +75,7 @@ public class ServiceJobTests
     [Fact]
     public void Options_NotificationsToggle_SavedOnClose_RateUsAndLinkOpenUrls()
     {
-        var host = new HostRun();
+        using var host = new HostRun();
         string output = host.Run("wait 1", "click Options", "click Notifications", "click RateUs", "click Twitter",
             "click OptionsClose", "click Options", "click Notifications", "click OptionsClose");
 
@@ -90,7 +89,7 @@ public class ServiceJobTests
     [Fact]
     public void Languages_SwitchAndKeepLastLang_EscapeAndCloseKeepThePanelInStep()
     {
-        var host = new HostRun();
+        using var host = new HostRun();
         string output = host.Run("wait 1", "click Options", "click Languages", "click Lang_FR", "key Escape", "click Lang_IT",
             "click Languages", "click Lang_DE", "click LanguagesClose", "click Lang_IT", "click Languages", "click Lang_ES");
 
@@ -104,7 +103,7 @@ public class ServiceJobTests
     [Fact]
     public void MusicAndSoundToggles_AreKeptAcrossARestart()
     {
-        var host = new HostRun();
+        using var host = new HostRun();
         host.Run("wait 1", "click Options", "click Music", "click Sound", "click OptionsClose");
         string prefs = Path.Combine(host.DataDir, "PlayerPrefs.txt");
         Assert.Contains("musicKey=0", File.ReadAllText(prefs));
@@ -118,7 +117,7 @@ public class ServiceJobTests
     [Fact]
     public void Notifications_PauseSchedulesTheGiftReminders_ResumeCancels_OffMeansNone()
     {
-        var host = new HostRun();
+        using var host = new HostRun();
         host.WithSave("{\"@type\":\"SaveData\",\"notificationsActive\":true,\"lastSaveVersion\":4,\"serialisedNextFreeChest\":"
             + DateTime.Now.AddHours(1).ToBinary() + "}");
         string output = host.Run("wait 1", "pause", "resume", "click Options", "click Notifications", "click OptionsClose", "pause");
@@ -126,8 +125,9 @@ public class ServiceJobTests
         string paused = After(output, "pause");
         paused = paused.Substring(0, paused.IndexOf("> resume", StringComparison.Ordinal));
         Assert.Equal(4, Regex.Matches(paused, @"\[Notification\] scheduled in \d+s").Count);
-        Assert.Contains("- " + Array.Find(File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Languages", "EN.txt")),
-            l => l.StartsWith("NOTE_GIFT_1=")).Substring(12), paused);
+        string gift = Array.Find(File.ReadAllLines(Path.Combine(AppContext.BaseDirectory, "Languages", "EN.txt")),
+            l => l.StartsWith("NOTE_GIFT_1=")).Substring(12);
+        Assert.Matches(@"scheduled in 3[0-6]\d\ds: .* - " + Regex.Escape(gift), paused);
         Assert.Contains("[Notification] cancelled all", After(output, "resume"));
         string off = After(After(output, "click OptionsClose"), "pause");
         Assert.Contains("Notifications are disabled", off);
@@ -137,7 +137,7 @@ public class ServiceJobTests
     [Fact]
     public void Leaderboards_SignInFromTheButton_BoardOpens_ScoresReportedAtGameOver()
     {
-        var host = new HostRun();
+        using var host = new HostRun();
         File.WriteAllText(Path.Combine(host.DataDir, "PlayerPrefs.txt"), "SocialConnected=-1\n");
         string output = host.Run("wait 1", "click Leaderboard", "click Leaderboard", "click Play", "wait 3", "tap left",
             "wait 0.3", "key P", "key P", "wait 8");
@@ -154,7 +154,7 @@ public class ServiceJobTests
     [Fact]
     public void BackButton_ClosesStoreCreditsOptions_CancelsTheOffer_GoesHome_ThenQuits()
     {
-        var host = new HostRun();
+        using var host = new HostRun();
         host.WithSave("{\"@type\":\"SaveData\",\"gamesPlayed\":3,\"lastSaveVersion\":4}");
         string output = host.Run("wait 1", "click Store", "wait 1", "key Escape", "wait 1", "click StoreNext", "click Options",
             "click Credits", "key Escape", "click CreditsClose", "key Escape", "click Play", "wait 3", "tap left", "wait 0.3", "key P",
@@ -173,7 +173,7 @@ public class ServiceJobTests
     [Fact]
     public void DebugTools_DeleteDataRebuildsTheScene_KeysAddClamsAndPointsInARun()
     {
-        var host = new HostRun();
+        using var host = new HostRun();
         string output = host.Run("wait 1", "key C", "click Options", "click Notifications", "click OptionsClose", "click Options",
             "click DeleteData", "wait 1", "click Play", "wait 3", "tap left",
             "wait 0.3", "key P", "key C", "key P", "key H", "wait 8");

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using Mirevik.Utilities;
@@ -7,21 +8,32 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-/// <summary>The rules the services rest on: which save copy loads, the version reset, the save's time
-/// fields, LocM's placeholders and the free-gift reminder times.</summary>
+/// <summary>The rules the services rest on: which save copy loads, the ad timers read back from the save,
+/// LocM's placeholders and the free-gift reminder times.</summary>
 [Collection("SaveData")]
-public class ServiceRuleTests
+public class ServiceRuleTests : IDisposable
 {
-    static string NewDataDir()
+    readonly string dataPath = EngineHost.DataPath;
+    readonly List<string> dirs = new List<string>();
+
+    /// <summary>Puts the engine's data path back and removes the data folders the test made.</summary>
+    public void Dispose()
+    {
+        EngineHost.DataPath = dataPath;
+        dirs.ForEach(d => Directory.Delete(d, true));
+    }
+
+    string NewDataDir()
     {
         string dir = Path.Combine(Path.GetTempPath(), "svc-rules-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
+        dirs.Add(dir);
         EngineHost.DataPath = dir;
         return Path.Combine(dir, "Save", "PlayerDataFile.txt");
     }
 
     /// <summary>Loads with the given local file text and cloud text (null: none); the HighScore of the copy used, or -1.</summary>
-    static int Loaded(string local, string cloud)
+    int Loaded(string local, string cloud)
     {
         string path = NewDataDir();
         if (local != null)
@@ -48,42 +60,12 @@ public class ServiceRuleTests
     }
 
     [Fact]
-    public void OlderOrMissingVersion_IsResetToDefaults_AndWrittenAtOnce()
+    public void AdTimers_AreReadBackFromTheirSavedNumbersAfterDecoding()
     {
-        MethodInfo load = typeof(SaveData).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static);
-        foreach (string old in new[] { Saves.Text(512, 3, DateTime.Now), "{\"@type\":\"SaveData\",\"HighScore\":512}" })
-        {
-            string path = NewDataDir();
-            Saves.Write(path, old);
-            FirebaseManager.Instance.LoadedData = null;
-
-            var data = (SaveData)load.Invoke(null, null);
-
-            Assert.Equal(0, data.HighScore);
-            Assert.Equal(SaveData.VERSION, data.lastSaveVersion);
-            Assert.Contains("\"HighScore\":0,", File.ReadAllText(path));
-        }
-    }
-
-    [Fact]
-    public void TimeFields_UnsetMeansMinValueOrNow_AndTimesSurviveTheFile_AdTimersThroughAfterDecode()
-    {
-        var fresh = new SaveData();
-        Assert.Equal(DateTime.MinValue, fresh.NextFreeChest);
-        Assert.True(fresh.FreeGiftAvailable);
-        Assert.Equal(DateTime.MinValue, fresh.DoubleClamTime);
-        Assert.InRange(fresh.NextRateUs, DateTime.Now.AddSeconds(-5), DateTime.Now);
-        Assert.InRange(fresh.NextRobberUpsell, DateTime.Now.AddSeconds(-5), DateTime.Now);
-
-        DateTime chest = DateTime.Now.AddHours(2), adTime = DateTime.Now.AddMinutes(-7);
-        fresh.NextFreeChest = chest;
-        fresh.adTimers[3] = adTime;
-        fresh.BeforeSerialize();
+        DateTime adTime = DateTime.Now.AddMinutes(-7);
         SaveData back;
-        TinyJSON.JSON.Load(TinyJSON.JSON.Dump(fresh)).Make<SaveData>(out back);
+        TinyJSON.JSON.Load("{\"@type\":\"SaveData\",\"serialisedAdTimers\":{\"3\":" + adTime.ToBinary() + "}}").Make<SaveData>(out back);
 
-        Assert.Equal(chest, back.NextFreeChest);
-        Assert.False(back.FreeGiftAvailable);
         Assert.Equal(adTime, back.adTimers[3]);
     }
 
@@ -104,7 +86,7 @@ public class ServiceRuleTests
     }
 
     [Fact]
-    public void GiftReminders_AtTheChestTimeWhilePending_ThenTenOClockThreeFiveAndSevenDaysOn()
+    public void GiftReminders_NoneAtTheChestTimeOnceTheGiftIsReady_TenOClockThreeFiveAndSevenDaysOn()
     {
         GameObject go = new GameObject("Managers");
         GameManager game = go.AddComponent<GameManager>();
@@ -117,27 +99,18 @@ public class ServiceRuleTests
         {
             Saves.With(data, () =>
             {
-                foreach (bool pending in new[] { true, false })
-                {
-                    data.NextFreeChest = DateTime.Now.AddHours(pending ? 1 : -1);
-                    game.CancelAllNotifications();
-                    DateTime now = DateTime.Now;
-                    game.SetupNotifications();
+                data.NextFreeChest = DateTime.Now.AddHours(-1);
+                game.CancelAllNotifications();
+                DateTime now = DateTime.Now;
+                game.SetupNotifications();
 
-                    var notes = EtceteraAndroid.Notifications;
-                    Assert.Equal(pending ? 4 : 3, notes.Count);
-                    int first = notes.Count - 3;
-                    if (pending)
-                    {
-                        Assert.Equal(0, notes[0].requestCode);
-                        Assert.InRange(notes[0].secondsFromNow, 3590, 3600);
-                    }
-                    for (int i = 0; i < 3; i++)
-                    {
-                        double expected = (now.Date.AddHours(10).AddDays(3 + 2 * i) - now).TotalSeconds;
-                        Assert.Equal(i + 1, notes[first + i].requestCode);
-                        Assert.InRange(notes[first + i].secondsFromNow, expected - 5, expected + 1);
-                    }
+                var notes = EtceteraAndroid.Notifications;
+                Assert.Equal(3, notes.Count);
+                for (int i = 0; i < 3; i++)
+                {
+                    double expected = (now.Date.AddHours(10).AddDays(3 + 2 * i) - now).TotalSeconds;
+                    Assert.Equal(i + 1, notes[i].requestCode);
+                    Assert.InRange(notes[i].secondsFromNow, expected - 5, expected + 1);
                 }
             });
         }

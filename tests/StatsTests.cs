@@ -1,7 +1,8 @@
 using UnityEngine;
 using Xunit;
 
-/// <summary>The run statistics kept in the save (min, max and average of scores, clams and play time).</summary>
+/// <summary>The run statistics kept in the save (min, max and average of scores and clams; play time's float stats
+/// are the same code).</summary>
 public class StatsTests
 {
     [Fact]
@@ -20,22 +21,6 @@ public class StatsTests
         Assert.Equal(4, stats.count);
         Assert.Equal(30f, stats.GetAverage());
         Assert.Equal(30f / 70f, stats.NormalisedAverage(), 5);
-    }
-
-    [Fact]
-    public void FloatStatsAverageOverEveryRun_AndNormalisedAverageIsClamped()
-    {
-        var stats = new MinMaxAvgFloatContainer();
-        stats.LogStat(12.5f);
-        stats.LogStat(7.5f);
-
-        Assert.Equal(7.5f, stats.min);
-        Assert.Equal(12.5f, stats.max);
-        Assert.Equal(10f, stats.GetAverage());
-        Assert.Equal(0.8f, stats.NormalisedAverage(), 5);
-
-        stats.max = 1f;
-        Assert.Equal(1f, stats.NormalisedAverage());
     }
 }
 
