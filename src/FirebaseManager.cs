@@ -28,7 +28,11 @@ public class FirebaseManager : MonoBehaviour
 
     DatabaseReference UserData
     {
-        get { return FirebaseDatabase.DefaultInstance.RootReference.Child("users").Child(SystemInfo.deviceUniqueIdentifier); }
+        get
+        {
+            return FirebaseDatabase.DefaultInstance.RootReference.Child("users")
+                .Child(SystemInfo.deviceUniqueIdentifier);
+        }
     }
 
     void Awake()

@@ -1,8 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Puts the section stages back to the start of a run before the level is cleared. Nothing in the
-/// code says more about this class than that call, so it is the least certain one here. The stage
+/// Puts the section stages back to the start of a run before the level is cleared. The stage
 /// progress lives in the spawner's runtime state (its stage index and each stage's counts), which
 /// only a fresh spawner has, so the spawner is replaced by a copy of its scene settings, as a scene
 /// reload would do; its Init then picks the starting stage and its Start makes the first section.
