@@ -82,6 +82,10 @@ public class EconomyRuleTests
         {
             Make<GameManager>();
         }
+        if (AdManager.inst == null)
+        {
+            Make<AdManager>();
+        }
         var data = new SaveData { gamesPlayed = 2 };
         Saves.With(data, () =>
         {
