@@ -11,12 +11,12 @@ public class RunJobTests
     // The first touch ends the tutorial; the next ones jump, alternating sides around the middle.
     static readonly string[] Start = { "tap left", "wait 0.3", "tap right", "wait 0.33" };
 
-    static IEnumerable<string> Taps(int count, string every = "wait 0.28")
+    static IEnumerable<string> Taps(int count)
     {
         for (int i = 0; i < count; i++)
         {
             yield return i % 2 == 0 ? "tap left" : "tap right";
-            yield return every;
+            yield return "wait 0.28";
         }
     }
 
