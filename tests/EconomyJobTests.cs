@@ -15,7 +15,7 @@ public class EconomyJobTests
     const string Template = "{\"@type\":\"SaveData\",\"gamesPlayed\":5,\"notificationsAsked\":true,\"seenWelcomeOffer\":true," +
         "\"seenFirstGift\":true,\"hasBoughtCharacter\":false,\"NumFreeChests\":0,\"wheelDuplicateCount\":0,\"totalStars\":0," +
         "\"totalPoints\":5000,\"vipPass\":false,\"curCharacterName\":\"Pacific\",\"characterUnlocks\":{\"Pacific\":true}," +
-        "\"serialisedNextFreeChest\":-1,\"serialisedShieldLastActivatedTime\":-1,\"lastSaveVersion\":4}";
+        "\"serialisedNextFreeChest\":-1,\"serialisedShieldLastActivatedTime\":-1,\"lastSpecialOffer\":0,\"lastSaveVersion\":4}";
 
     /// <summary>A host run on a save made from the template with the given fields replaced.</summary>
     static HostRun Returning(params string[] fields)
@@ -84,6 +84,25 @@ public class EconomyJobTests
         Assert.Contains("OFFER: Adding Special SpinWheel", second);
         Assert.Contains("no active object named Offer_FreeGift_Accept", second);
         Assert.Equal(((int)OfferPanelTypes.SpinWheel).ToString(), Field(host.Save, "lastSpecialOffer"));
+    }
+
+    [Fact]
+    public void SpecialOverrideOffer_TheAdGivesFiveSpecialRuns_WhichBringTheSpecialClamEarly()
+    {
+        // Where the special clam comes in is random, and a player kept on one side may miss it: such a run is played again.
+        string output = null;
+        for (int tries = 0; tries < 3 && (output == null || !output.Contains("New speed? 3.5")); tries++)
+        {
+            using var host = Returning("lastSpecialOffer:" + (int)OfferPanelTypes.FreeGift);
+            var c = new List<string> { "wait 1", "click Play", "wait 3", "tap left", "wait 0.3", "key P", "key P", "wait 10",
+                "click Offer_AdForSpecialOverride_Accept", "wait 3", "click Offer_AdForSpecialOverride_Close", "wait 3", "click Replay", "wait 3" };
+            c.AddRange(PlayRun().Skip(3).Take(240));
+            output = host.Run(c.ToArray());
+        }
+        Assert.Contains("[Ads stand-in] rewarded video shown", output);
+        int overrideRuns = output.IndexOf("Using Special Ovveride - 4 plays left!");
+        Assert.True(overrideRuns > output.IndexOf("click Replay"));
+        Assert.True(output.IndexOf("New speed? 3.5") > overrideRuns);
     }
 
     [Fact]
