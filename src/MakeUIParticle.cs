@@ -15,7 +15,8 @@ public class MakeUIParticle : MonoBehaviour
 	public void DestroyThis()
 	{
 		_myRawImage.DestroyRenderTexture();
-		Destroy(_myParticles.gameObject);
+		if (_myParticles != null)
+			Destroy(_myParticles.gameObject);
 		Destroy(gameObject);
 	}
 
@@ -69,7 +70,7 @@ public class MakeUIParticle : MonoBehaviour
         var rawImage = MakeRawImage(imageRect);
         script._myRawImage = SetRenderTexture.MakeSetRenderTexture(rawImage, cam);
         // The particles are spawned by a coroutine on the new camera object, so _myParticles stays
-        // null for two frames. A DestroyThis in that window would fail on it.
+        // null for two frames. A DestroyThis in that window destroys the camera before they spawn.
         script.StartCoroutine(script.WaitAndMakeParticles(screenSpace, systemPrefab, cam));
 
         // Zero means the particles never expire by themselves, so the caller must call

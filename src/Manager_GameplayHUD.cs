@@ -791,6 +791,10 @@ public class HUD_Manager : MonoBehaviour
 
     void CALLBACK_AdCompleted(bool finishedAd)
     {
+        if (!finishedAd)
+        {
+            return;
+        }
         // give the player some stars
         int amount = GameManager.inst.watchAdRewards;
         PointsRecorder.Instance.AddStar(amount);

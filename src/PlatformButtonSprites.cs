@@ -13,8 +13,15 @@ public class PlatformButtonSprites : MonoBehaviour
 
     void Awake()
     {
-        // Only the Android sprites are ever applied; the iOS fields are read by nothing here.
-        SetButton(androidBaseSprite, androidState);
+        // iPhone players get the iOS sprites; every other platform gets the Android ones.
+        if (Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            SetButton(iOSBaseSprite, iOSState);
+        }
+        else
+        {
+            SetButton(androidBaseSprite, androidState);
+        }
     }
 
     void SetButton(Sprite image, SpriteState state)

@@ -44,7 +44,7 @@ public abstract class ScoreDisplayGeneric : MonoBehaviour {
 
     void Update() {
         if (_debugCurDisplayState != _curDisplayState){
-            SetState(_debugCurDisplayState);
+            SetState(_curDisplayState);
         }
     }
 
@@ -178,6 +178,9 @@ public abstract class ScoreDisplayGeneric : MonoBehaviour {
     void ScoreUpdated_Total(int newValue) {
         if (_curDisplayState == ScoreDisplayState.Total) {
             SetScore(newValue, doJuiceOnUpdate);
+        }
+        else if(_curDisplayState == ScoreDisplayState.TotalGame){
+            SetScore(GetScoreGameplay() + newValue, doJuiceOnUpdate);
         }
     }
     void ScoreUpdated_Gameplay(int newValue) {

@@ -160,12 +160,16 @@ public class ScreenshotManager : MonoBehaviour
             MangleScreenshot(true);
             ssRT = SnapshotCamera(Screen.width, Screen.height, ssCamera);
 
+            Destroy(screenshotT);
             screenshotT = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
 
-            // ReadPixels copies from the active RenderTexture, so this must be set first.
+            // ReadPixels copies from the active RenderTexture, so this must be set first and the
+            // earlier one put back after.
+            RenderTexture previousActive = RenderTexture.active;
             RenderTexture.active = ssRT;
             screenshotT.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);
             screenshotT.Apply();
+            RenderTexture.active = previousActive;
 
             MangleScreenshot(false);
 

@@ -41,6 +41,11 @@ public class SectionsDisplay : MonoBehaviour
         }
     }
 
+    private void OnDestroy()
+    {
+        DebugHelper.SectionRecording_SectionsUpdated -= SetDisplay;
+    }
+
     private void SetDisplay()
     {
         m_myText.text = DebugHelper.SectionRecording_LastNames(5);

@@ -25,9 +25,9 @@ public class ShareManager : MonoBehaviour
 
 	public void Share()
 	{
-		// Saves only while nsh is null. Once the dialog is built, later calls reshare the same
-		// file.
-		if (nsh == null)
+		// Saves on the first call and whenever a captured screenshot is still live; without a new
+		// capture since the last save, later calls reshare the same file.
+		if (nsh == null || screenshot != null)
 		{
 			// Needs CreateRandomScreenshot to have run, because screenshot must be a live texture.
 			SaveScreenshot();
@@ -58,6 +58,7 @@ public class ShareManager : MonoBehaviour
 	public void CreateRandomScreenshot()
 	{
 		CanCountingScore = false;
+		Destroy(screenshot);
 		screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
 		// Reads the whole screen from the active render target into a texture of the same size.
 		screenshot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0);

@@ -28,9 +28,8 @@ public class ShieldButton : MonoBehaviour {
     }
 
     public void Refresh() {
-        // The argument is a fresh iterator, not the running one, so this stop does not end an
-        // earlier loop.
-        StopCoroutine(UpdateShieldButton());
+        // Ends an earlier loop, so only one polls the button at a time.
+        StopAllCoroutines();
 
         timerUpdating = true;
         if (isActiveAndEnabled) {

@@ -43,14 +43,19 @@ public class StarDisplay : MonoBehaviour {
             m_audio = GetComponent<AudioSource>();
             SetScore(PointsRecorder.Instance.Stars, false);
 
-            // Subscribed with no matching unsubscribe here, so the recorder still holds this
-            // handler after the object is gone.
+            // OnDestroy unsubscribes, so the recorder lets go of this handler with the object.
             PointsRecorder.Instance.StarsUpdated += UpdateStars;
         }
         else {
             Debug.LogError("ERROR: This object has not been set up correctly!? ensure an animator and text component are attached.");
             // Immediate destroy, so nothing else in this frame touches the half-built object.
             DestroyImmediate(gameObject);
+        }
+    }
+
+    void OnDestroy() {
+        if (PointsRecorder.Instance != null) {
+            PointsRecorder.Instance.StarsUpdated -= UpdateStars;
         }
     }
 

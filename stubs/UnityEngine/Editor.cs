@@ -27,16 +27,20 @@ namespace UnityEngine
     public class WWW
     {
         readonly string m_Text;
+        readonly string m_Error;
 
         public WWW(string url)
         {
             bool file = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase);
             string path = file ? url.Substring(7) : url;
-            m_Text = (file || !url.Contains("://")) && File.Exists(path) ? File.ReadAllText(path) : "";
+            bool read = (file || !url.Contains("://")) && File.Exists(path);
+            m_Text = read ? File.ReadAllText(path) : "";
+            m_Error = read ? null : "Cannot open " + url;
         }
 
         public bool isDone { get { return true; } }
         public string text { get { return m_Text; } }
+        public string error { get { return m_Error; } }
     }
 }
 

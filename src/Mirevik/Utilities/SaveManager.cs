@@ -424,7 +424,7 @@ namespace Mirevik.Utilities
             { }
 
             returnedString = textLoader.text;
-            return true;
+            return string.IsNullOrEmpty(textLoader.error);
 
         }
 
