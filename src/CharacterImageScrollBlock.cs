@@ -71,7 +71,7 @@ public class CharacterImageScrollBlock
 			// Vertical and horizontal are mirrored: vertical moves up with position, horizontal
 			// moves left.
 			float pos = myDir == Axis.Vertical ? 
-				 (_myRect.anchoredPosition.y - positions_HalfImage) / positions_FullExtension
+				 (_myRect.anchoredPosition.y + positions_HalfImage) / positions_FullExtension
 				:  (_myRect.anchoredPosition.x + positions_HalfImage) / -positions_FullExtension;
 			// Repeat keeps the result in [0,1) even after scrolling past the ends.
 			return Mathf.Repeat(pos, 1);
@@ -247,7 +247,7 @@ public class CharacterImageScrollBlock
 		image.sprite = sprite;
 
 		// Locked characters are drawn with the greyscale material.
-		bool isUnlocked = CharacterManager.IsUnlocked(character);
+		bool isUnlocked = character != null && CharacterManager.IsUnlocked(character);
 		image.material = !isUnlocked ? UpdateSceneForPlayer.Instance.sprite_Material_GreyScale : UpdateSceneForPlayer.Instance.sprite_Material_Color;
 
 		return image;

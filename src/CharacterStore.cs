@@ -213,9 +213,9 @@ public class CharacterStore : MonoBehaviour {
 		{
 			_currentDisplayIndex = CharacterManager.CurrentCharacterIndex(characters);
 		}
-		// Initial offset before UpdateScrollPositions takes over; e.g. index 2, distance 1, 5
-		// groups gives x = -2*1*5 - 1 = -11.
-		allcharactersHolder.localPosition = new Vector3(-_currentDisplayIndex * CharacterTransformDistance * displayGroups.Length - 1f, allcharactersHolder.localPosition.y, allcharactersHolder.localPosition.z);
+		// Initial offset before UpdateScrollPositions takes over, at the same place it computes; e.g.
+		// index 2, distance 1 gives x = -2.
+		allcharactersHolder.localPosition = new Vector3(-_currentDisplayIndex * CharacterTransformDistance, allcharactersHolder.localPosition.y, allcharactersHolder.localPosition.z);
 
         SetUnlockedDisplay();
 
@@ -345,13 +345,14 @@ public class CharacterStore : MonoBehaviour {
     }
 
     /// <summary>
-    /// Animation event fired when the close animation finishes. The callback runs before the camera
-    /// and the store are destroyed.
+    /// Animation event fired when the close animation finishes. The callback runs before the camera,
+    /// its render texture and the store are destroyed.
     /// </summary>
     public void ANIMEVENT_CloseComplete()
     {
         if (_closeStoreCallback != null)
             _closeStoreCallback();
+        Destroy(_cam.targetTexture);
         Destroy(_cam.gameObject);
         Destroy(gameObject);
     }
@@ -538,6 +539,7 @@ public class CharacterStore : MonoBehaviour {
 
             hasTurnedThisTouch = false;
             hasMovedThisTouch = false;
+            currentJoystickDiff = Vector3.zero;
         }
         else
         {

@@ -73,8 +73,8 @@ public class CharacterStoreObject : MonoBehaviour
         while (counter < moveToTime && transform != null && newTarget != null)
         {
             transform.position = Vector3.Lerp(startPos, newTarget.position, counter / moveToTime);
-            transform.localEulerAngles = Vector3.Lerp(startEulers, newTarget.localEulerAngles, counter / moveToTime);
-            transform.localScale = Vector3.Lerp(startScale, newTarget.localScale, counter / moveToTime);
+            transform.localEulerAngles = Vector3.Lerp(startEulers, newTarget.rotation.eulerAngles, counter / moveToTime);
+            transform.localScale = Vector3.Lerp(startScale, newTarget.lossyScale, counter / moveToTime);
             yield return null;
             // The counter is incremented after the yield, so the first frame sets t = 0 and the
             // last is under 1. The snap after the loop finishes the move exactly.

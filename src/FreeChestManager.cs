@@ -148,8 +148,8 @@ public class FreeChestManager : MonoBehaviour
 		while (true)
 		{
 			System.TimeSpan ts = TimeUntillNextFreeChest();
-			// When no time is left, only the seconds field is shown.
-			string ttime = ts.Seconds.ToString();
+			// When no time is left, only the seconds field is shown, at 0.
+			string ttime = Mathf.Max(ts.Seconds, 0).ToString();
 
 			// Hours ignore days, so 25 hours shows as 1:00:00.
 			if (TimeUntillNextFreeChest().TotalHours >= 1)

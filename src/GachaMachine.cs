@@ -409,8 +409,7 @@ public class GachaMachine : MonoBehaviour
             var hasRespun = false;
 
             // While fewer than 3 characters are unlocked, steps past unlocked or ocean entries,
-            // trying up to 10 times. isOcean is not refreshed inside the loop, so an ocean first
-            // pick keeps stepping until the tries run out.
+            // trying up to 10 times.
             while ((alreadyUnlocked || isOcean) && unlockCount < 3 && maxLockout > 0)
             {
                 randomIndex++;
@@ -421,6 +420,7 @@ public class GachaMachine : MonoBehaviour
 
                 _spunCharacter = _orderedCharacterList[randomIndex];
                 alreadyUnlocked = CharacterManager.IsUnlocked(_spunCharacter);
+                isOcean = _spunCharacter.isOcean;
 
                 maxLockout--;
                 Debug.Log("Respin due to dupe character!");
@@ -525,6 +525,8 @@ public class GachaMachine : MonoBehaviour
         {
             HUD_Manager.Instance.DoConfetti(CongratsType.WinCharacter);
             spinButton.gameObject.SetActive(false);
+            // Unlocked before the save below, so the won character is kept with the spent stars.
+            CharacterManager.UnlockCharacter(_spunCharacter, false);
             StartCoroutine(FlashGrey());
             StartCoroutine(WaitAndClose(delayBeforeTransitionOutWinner));
         }
@@ -542,8 +544,8 @@ public class GachaMachine : MonoBehaviour
         float scale = 1.2f;
         completeLabel.rect.localScale = new Vector3(scale, scale, scale);
         Go.to(completeLabel.rect, 0.8f, new GoTweenConfig().scale(Vector3.one).setEaseType(GoEaseType.BackOut).setDelay(0.2f));
-        // The unlock is saved only when a later AutoSave runs; the save in SpinComplete runs
-        // before this coroutine reaches this line.
+        // SpinComplete has already saved the unlock; this makes the character current and saves
+        // again.
         CharacterManager.UnlockAndSetAsCurrent(_spunCharacter);
         //new Char reveal here
         scale = 1.5f;

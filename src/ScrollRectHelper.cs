@@ -50,8 +50,8 @@ public class ScrollRectHelper : MonoBehaviour
 		set
 		{
 			value = Mathf.Clamp(value, 0, _size - 1);
-			// With a size of 1 this divides by zero.
-			NormalizedPosition = (float)value / (float)(_size - 1);
+			// A single page sits at 0.
+			NormalizedPosition = _size > 1 ? (float)value / (float)(_size - 1) : 0f;
 		}
 	}
 

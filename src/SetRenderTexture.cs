@@ -119,9 +119,10 @@ public class SetRenderTexture : MonoBehaviour
     void Update()
     {
         // The render texture is rebuilt at screen size whenever orientation or resolution changes.
-        // Each rebuild makes a new RenderTexture and does not release the old one.
+        // Each rebuild makes a new RenderTexture and destroys the old one.
         if ((OrientationChanged() || ResolutionChanged()))
         {
+            Destroy(MyCamera.targetTexture);
             InitialiseRenderTexture();
         }
 

@@ -122,6 +122,7 @@ public class StoreButtonController : MonoBehaviour
 		PurchaseButton.gameObject.SetActive(false);
 		PlayAsButton_AlreadyUnlockled.gameObject.SetActive(false);
 		PlayAsButton.gameObject.SetActive(false);
+		PlayDisabledButton.SetActive(false);
 		characterName.gameObject.SetActive(false);
 	}
 

@@ -141,6 +141,15 @@ public class EconomyJobTests
     }
 
     [Fact]
+    public void PrizeMachine_AWinSavedWithItsCost_WhenTheGameEndsBeforeTheReveal()
+    {
+        using var host = Returning("gamesPlayed:2", "totalStars:800");
+        string output = host.Run(PlayRun("click Prize", "wait 2", "click Spin", "wait 3.2", "quit"));
+        Assert.Equal(800 + RunClams(output) - 250, int.Parse(Field(host.Save, "totalStars")));
+        Assert.Equal(2, Regex.Matches(Field(host.Save, "characterUnlocks"), ":true").Count);
+    }
+
+    [Fact]
     public void FreeChest_CollectedOnce_DoubledByAd_NextTimeSavedAndKept()
     {
         using var host = Returning("gamesPlayed:2");
