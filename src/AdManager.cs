@@ -24,6 +24,8 @@ public class AdManager : MonoBehaviour
 
     private Action<bool> videoAdCallback;
 
+    private bool adRewarded;
+
     private Action interstitialCallback;
 
     [Header("Runtime stuff")]
@@ -231,6 +233,8 @@ public class AdManager : MonoBehaviour
         else
         {
             Debug.Log("AdManager::PlayAd - Video Available FALSE");
+            // Nothing is shown, so this ends as a failed show does.
+            RewardedVideoAdShowFailedEvent(null);
         }
     }
 
@@ -249,8 +253,8 @@ public class AdManager : MonoBehaviour
         }
         else
         {
-            // The callback runs only from OnAdComplete after the opened event. If no video is
-            // available, it is never invoked.
+            // The callback runs from OnAdComplete after the opened event, or with false when the
+            // show fails or no video is available.
             MusicManager.Instance.PauseAllSound(false);
             videoAdCallback = callback;
             watchingAdType = type;
@@ -265,6 +269,7 @@ public class AdManager : MonoBehaviour
     public void PlayAdBegin()
     {
         watchingAd = true;
+        adRewarded = false;
         SetLastAdTime(watchingAdType, GetNowTime());
         adsThisSession++;
         SaveData.Instance.adsWatched++;
@@ -281,10 +286,10 @@ public class AdManager : MonoBehaviour
     public void OnAdComplete()
     {
         MusicManager.Instance.PauseAllSound(true);
-        // The callback always receives true. The rewarded event does not gate it.
+        // The callback receives true only when the rewarded event came before the close.
         if (watchingAd && videoAdCallback != null)
         {
-            videoAdCallback(obj: true);
+            videoAdCallback(obj: adRewarded);
         }
         watchingAd = false;
     }
@@ -429,11 +434,17 @@ public class AdManager : MonoBehaviour
     private void RewardedVideoAdRewardedEvent(IronSourcePlacement placement)
     {
         watchingInterstitial = false;
+        adRewarded = true;
     }
 
     private void RewardedVideoAdShowFailedEvent(IronSourceError error)
     {
         watchingInterstitial = false;
+        MusicManager.Instance.PauseAllSound(true);
+        if (videoAdCallback != null)
+        {
+            videoAdCallback(obj: false);
+        }
     }
 
     private void InterstitialAdLoadFailedEvent(IronSourceError error)
@@ -451,6 +462,7 @@ public class AdManager : MonoBehaviour
     private void InterstitialAdShowFailedEvent(IronSourceError error)
     {
         watchingInterstitial = false;
+        OnInterstitialComplete();
     }
 
     private void InterstitialAdClickedEvent()

@@ -77,8 +77,8 @@ public class AudioCrossFade : MonoBehaviour {
             float origionalVolume = origionalSource.volume;
             while (counter < fadeTime) {
                 origionalSource.volume = Mathf.Lerp(origionalVolume, 0, counter / fadeTime);
-                // New volume rises as old falls, e.g. from 0.8 the new one goes 0.2 to about 1.
-                newSource.volume = 1-origionalSource.volume;
+                // New volume rises as old falls, e.g. from 0.8 the new one goes 0 to 0.8.
+                newSource.volume = origionalVolume-origionalSource.volume;
                 yield return null;
                 if (scaledTime) {
                     counter += Time.deltaTime;
@@ -87,6 +87,7 @@ public class AudioCrossFade : MonoBehaviour {
                     counter += Time.unscaledDeltaTime;
                 }
             }
+            newSource.volume = origionalVolume;
         }
         else {
             Debug.Log("ERROR: crossfade script is trying to run without two audio sources!?");

@@ -60,7 +60,8 @@ public class AudioFadeInOut : MonoBehaviour {
         float startVolume = thisSource.volume;
         float counter = 0;
 
-        // A fadeTime of 0 skips the loop, so the volume is not set and onComplete runs at once.
+        // A fadeTime of 0 skips the loop, so the volume goes straight to the target and onComplete
+        // runs at once.
         while (counter < fadeTime) {
             thisSource.volume = Mathf.Lerp(startVolume, targetVolume, counter / fadeTime);
             yield return null;
@@ -71,6 +72,7 @@ public class AudioFadeInOut : MonoBehaviour {
                 counter += Time.unscaledDeltaTime;
             }
         }
+        thisSource.volume = targetVolume;
         currentFade = null;
         if (onComplete != null) {
             onComplete();

@@ -113,10 +113,12 @@ public class MusicManager : MonoBehaviour
 
   private void Awake()
   {
-    // A second manager loaded with a new scene destroys itself, but the rest of this Awake still
-    // runs on it this frame.
+    // A second manager loaded with a new scene destroys itself and starts no music.
     if ((UnityEngine.Object) MusicManager.Instance != (UnityEngine.Object) this)
+    {
       UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+      return;
+    }
     if (!this.Music_isOn)
       return;
     this.musicSource.Play();

@@ -23,10 +23,10 @@ public class ShieldButtonPanel : MonoBehaviour {
     }
 
 	/// <summary>
-	/// The shield is activated whatever the success flag says.
+	/// The shield is activated only for an ad that was watched; the panel closes either way.
 	/// </summary>
 	void OnAdComplete(bool sucess){
-		ShieldManager.Instance.ActivateShield();
+		if (sucess) ShieldManager.Instance.ActivateShield();
 		BUTTON_Close();
 	}
 

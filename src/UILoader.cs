@@ -34,8 +34,8 @@ public class UILoader : MonoBehaviour
         logoTextCanvas.alpha = 0;
 
         // Frame zero is shown before the loop, so the loop check never sees index zero; music for
-        // frame zero starts here, ignoring Music_isOn.
-        if (startMusicAtAnimationFrame == 0) logoSFX.Play();
+        // frame zero starts here.
+        if (startMusicAtAnimationFrame == 0 && Music_isOn) logoSFX.Play();
 
         // Stops on the last sprite; with flashSpeed-like delay 0.4 and 12 sprites this takes 4.4
         // seconds.
