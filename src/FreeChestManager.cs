@@ -118,7 +118,7 @@ public class FreeChestManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The reward is added again even when success is false.
+	/// The reward is added again only when the ad reports it finished.
 	/// </summary>
 	void doublePrizeAdComplete (bool success)
 	{
@@ -135,8 +135,11 @@ public class FreeChestManager : MonoBehaviour
 		backButton.gameObject.SetActive(true);
 
 		// update total stars
-		SaveData.Instance.TotalStars += SaveData.Instance.HasRobber ? (_freeStars * 2) : _freeStars;
-		SaveData.Instance.AutoSave();
+		if (success)
+		{
+			SaveData.Instance.TotalStars += SaveData.Instance.HasRobber ? (_freeStars * 2) : _freeStars;
+			SaveData.Instance.AutoSave();
+		}
 	}
 
 	IEnumerator ShowNextGiftTime (float showDelay)
