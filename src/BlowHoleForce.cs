@@ -500,6 +500,10 @@ public class BlowHoleForce : StarChainBase
     private void OnDestroy()
     {
         CleanUp();
+        if (LevelManager.Instance != null)
+        {
+            LevelManager.Instance.playerDied.RemoveListener(CleanUp);
+        }
     }
     void CleanUp()
     {

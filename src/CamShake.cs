@@ -98,8 +98,7 @@ public class CamShake : MonoBehaviour {
 	// Set the camera back to it's origin, and call Destroy.
 	private void StopShake() {
 
-		// Resets to a fixed origin with z of -10 rather than to the stored startPos.
-		transform.position = new Vector3 (0f, 0f, -10f);
+		transform.position = startPos;
 		Destroy(this);
 
 	}
@@ -137,11 +136,9 @@ public class CamShake : MonoBehaviour {
 			// Calculate the amount we have progressed through this current shake
 			float SingleShakeProgress = unscaledtime ? ((Time.unscaledTime - shakeStartTime) * frequency) : ((Time.time - shakeStartTime) * (frequency) );
 
-			// startPos is included here and added again below, so the camera moves about twice the
-			// start position plus the sine offset.
 			Vector3 offset = new Vector2(
-				startPos.x + Mathf.Sin( 360f * SingleShakeProgress * Mathf.Deg2Rad ) *  randomOffset.x,
-				startPos.y + Mathf.Sin( 360f * SingleShakeProgress * Mathf.Deg2Rad ) *  randomOffset.y
+				Mathf.Sin( 360f * SingleShakeProgress * Mathf.Deg2Rad ) *  randomOffset.x,
+				Mathf.Sin( 360f * SingleShakeProgress * Mathf.Deg2Rad ) *  randomOffset.y
 			);
 
 			transform.position = startPos + offset;

@@ -218,8 +218,8 @@ public class EnemyPoint : MonoBehaviour
                             warningParticlesTriggerstay.Play();
                         }
 
-                        // The sound plays once per warning; Shoot clears the flag so the next
-                        // warning can play it again.
+                        // The sound plays once per warning; Shoot, or a skipped shot, clears the
+                        // flag so the next warning can play it again.
                         if (soundPlayed == false)
                         {
                             if (audioSource != null)
@@ -266,7 +266,7 @@ public class EnemyPoint : MonoBehaviour
 
         bool shouldShoot = true;
 
-        if (PlayerController.Instance.IsDead)
+        if (PlayerController.Instance == null || PlayerController.Instance.IsDead)
         {
             shouldShoot = false;
         }
@@ -286,6 +286,10 @@ public class EnemyPoint : MonoBehaviour
         if (shouldShoot)
         {
             Shoot();
+        }
+        else
+        {
+            soundPlayed = false;
         }
     }
 
@@ -349,11 +353,11 @@ public class EnemyPoint : MonoBehaviour
     #region shooting
 
     /// <summary>
-    /// Fails only when both firePoint and enemyPrefab are missing.
+    /// Fails when either firePoint or enemyPrefab is missing.
     /// </summary>
     private bool CheckSetup()
     {
-        if (firePoint == null && enemyPrefab == null)
+        if (firePoint == null || enemyPrefab == null)
         {
             Debug.LogError("[Shooter] Enemy Shooter base is not setup correctly");
             return false;

@@ -110,7 +110,7 @@ public class Shooter_ForceBased : ShooterBase
         {
             enemyObject.velocity = Vector2.zero;
             enemyObject.AddForce(new Vector2(0, -10), ForceMode2D.Force);
-            UnityEngine.Object.Destroy(enemyObject, 1);
+            UnityEngine.Object.Destroy(enemyObject.gameObject, 1);
         }
     }
 

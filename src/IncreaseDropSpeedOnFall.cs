@@ -12,17 +12,14 @@ public class IncreaseDropSpeedOnFall : MonoBehaviour {
     bool switched;
 
     Rigidbody2D rb;
-    /// <summary>
-    /// Uses 3D ConstantForce, not ConstantForce2D.
-    /// </summary>
-    ConstantForce constForce;
+    ConstantForce2D constForce;
 
 	// Use this for initialization
 	void Start () {
         rb = GetComponent<Rigidbody2D>();
         if (rb == null) { Debug.LogError("Missing Rigidbody2D"); }
-        constForce = GetComponent<ConstantForce>();
-        if (GetComponent<ConstantForce>() == null) { Debug.LogError("Missing ConstantForce"); }
+        constForce = GetComponent<ConstantForce2D>();
+        if (GetComponent<ConstantForce2D>() == null) { Debug.LogError("Missing ConstantForce2D"); }
 	}
 
     void Update()

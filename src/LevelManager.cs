@@ -620,7 +620,7 @@ public class LevelManager : MonoBehaviour
     {
         // Any coral collider within coralKillradius of the origin is destroyed; the cast direction
         // is irrelevant to what overlaps the start circle.
-        RaycastHit2D[] hits = Physics2D.CircleCastAll(Vector2.zero, GameManager.inst.coralKillradius, new Vector2(1, 1), Mathf.Infinity, coralLayerMask);
+        RaycastHit2D[] hits = Physics2D.CircleCastAll(Vector2.zero, GameManager.inst.coralKillradius, new Vector2(1, 1), 0f, coralLayerMask);
         if (hits.Length > 0)
         {
             for (int i = 0; i < hits.Length; i++)

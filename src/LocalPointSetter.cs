@@ -132,7 +132,7 @@ public class LocalPointSetter : MonoBehaviour {
 	/// </summary>
 	/// <returns>The local scale.</returns>
 	/// <param name="atSide">At side.</param>
-	private Vector2 GetLocalScale(Direction atSide){
+	private Vector3 GetLocalScale(Direction atSide){
 		if (point == null) {
 			Debug.LogWarning ("This Position setter has not been set up correctly");
 			return Vector2.zero;
@@ -144,7 +144,7 @@ public class LocalPointSetter : MonoBehaviour {
 		return MultiplyX (point.localScale, m);
 	}
 
-	private Vector2 MultiplyX (Vector3 inVector, float multiplier){
+	private Vector3 MultiplyX (Vector3 inVector, float multiplier){
 		// Taking the absolute value first means the result depends only on the side, not on the
 		// previous sign; None multiplies by 0 and collapses x to 0.
 		inVector.x = (Mathf.Abs(inVector.x)) * multiplier;

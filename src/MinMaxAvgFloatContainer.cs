@@ -44,6 +44,11 @@ public class MinMaxAvgFloatContainer
 
     public float NormalisedAverage()
     {
+        // No stats yet, or a max of zero, gives 0 rather than dividing by zero.
+        if (count == 0 || max == 0f)
+        {
+            return 0f;
+        }
         return Mathf.Clamp(total / count / max, 0f, 1f);
     }
 }

@@ -44,6 +44,11 @@ public class MinMaxAvgIntContainer
 
     public float NormalisedAverage()
     {
+        // No stats yet, or a max of zero, gives 0 rather than dividing by zero.
+        if (count == 0 || max == 0)
+        {
+            return 0f;
+        }
         return Mathf.Clamp((float)total / (float)count / max, 0f, 1f);
     }
 }

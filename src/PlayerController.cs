@@ -105,6 +105,7 @@ public class PlayerController : MonoBehaviour
     private Rigidbody2D _rbComponhent;
 
     bool cachedSpecial = false;
+    Coroutine blowholeRoutine;
     bool isInBlowhole = false;
     bool wasSpecialWhenIntoBlowhole = false;
     public bool haltSpecialDueToBlowhole;
@@ -252,17 +253,20 @@ public class PlayerController : MonoBehaviour
 
         isInBlowhole = true;
         wasSpecialWhenIntoBlowhole = cachedSpecial;
-        StartCoroutine(TempDisableJumpMultiplier(durationInSeconds));
+        blowholeRoutine = StartCoroutine(TempDisableJumpMultiplier(durationInSeconds));
 
         anim.SetBool("BoostIsLeft", fromLeft);
     }
 
     public void KillBlowholeSequence()
     {
-        // StopCoroutine by name only stops coroutines started with the string overload;
-        // TempDisableJumpMultiplier is started by IEnumerator in SetBlowHoleActive, so that loop
-        // keeps running and will later reset jumpMultiplier, disableJump and isInBlowhole itself.
-        StopCoroutine("TempDisableJumpMultiplier");
+        // Stopped through the Coroutine kept in SetBlowHoleActive, so the old boost cannot later
+        // reset jumpMultiplier, disableJump and isInBlowhole while a new one runs. A player caught
+        // before its launch has none yet.
+        if (blowholeRoutine != null)
+        {
+            StopCoroutine(blowholeRoutine);
+        }
         Debug.LogError("KILLM BLOWhole");
 
         anim.SetBool("Boost", false);

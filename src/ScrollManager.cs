@@ -283,6 +283,7 @@ public class ScrollManager : MonoBehaviour
             public void ResetRuntime()
             {
                 runTime = 0;
+                _init = false;
             }
             public static TimeStage BackupTimeStage()
             {
@@ -400,6 +401,7 @@ public class ScrollManager : MonoBehaviour
 
             // reset all iterators
             _curIncimentStage = 0;
+            _curLoopStage = 0;
 
             for (int i = 0; i < IncrimentStages.Length; i ++ )
             {
@@ -536,9 +538,9 @@ public class ScrollManager : MonoBehaviour
             switch (TimerType)
             {
                 case ScrolltimerType.LinearIncriment:
-                    // This also writes _currentSpeed directly. Example: start 1, final 3, 40 s. At
-                    // 20 s the speed is 1 + 2 × 0.5 = 2, and after 40 s it stays at 3.
-                    return _currentSpeed = startSpeed + 
+                    // Example: start 1, final 3, 40 s. At 20 s the speed is 1 + 2 × 0.5 = 2, and
+                    // after 40 s it stays at 3.
+                    return startSpeed + 
                                     (finalSpeed - startSpeed)
                                     * (Mathf.Clamp(totalTimer, 0 , timeToReachFinal) / timeToReachFinal);
 
@@ -549,7 +551,9 @@ public class ScrollManager : MonoBehaviour
                     if (CurrentStageTimer().IsComplete())
                     {
                         CurrentStageIndex++;
-                        // The next stage takes its start speed now, at the moment of the handover.
+                        // The next stage starts its time again and takes its start speed now, at
+                        // the moment of the handover.
+                        CurrentStageTimer().ResetRuntime();
                         CurrentStageTimer().Init();
                     }
                     return CurrentStageTimer().CurrentSpeed();

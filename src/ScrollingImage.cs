@@ -189,10 +189,10 @@ public class ScrollingImage : MonoBehaviour
 	/// </summary>
 	void SetSizeForTextureEditor()
 	{
-		if (GetComponent<Renderer>() && GetComponent<Renderer>().material.mainTexture != null)
+		if (GetComponent<Renderer>() && GetComponent<Renderer>().sharedMaterial.mainTexture != null)
 		{
-            float newScaleX = ( GetComponent<Renderer>().material.mainTexture.width / (float)(pixelsPerUnit));
-            float newScaleY = ( GetComponent<Renderer>().material.mainTexture.height / (float)(pixelsPerUnit));
+            float newScaleX = ( GetComponent<Renderer>().sharedMaterial.mainTexture.width / (float)(pixelsPerUnit));
+            float newScaleY = ( GetComponent<Renderer>().sharedMaterial.mainTexture.height / (float)(pixelsPerUnit));
 
             // update local scale
             transform.localScale = new Vector3(newScaleX, newScaleY, 1);

@@ -32,9 +32,10 @@ public class ShootType_Force : ShootType {
 		}
 
 		rgd.gravityScale = gravityScale;
-		// Scales 0 and 1 need no extra force; in between a constant force is added on top of
-		// gravityScale.
+		// Scales 0 and 1 need no extra force; in between the body keeps full gravity and a
+		// constant force takes away the rest.
 		if (gravityScale < 1 && gravityScale > 0) {
+			rgd.gravityScale = 1;
 			ConstantForce2D gravityForce = enemy.AddComponent<ConstantForce2D>();
 			// Uses 3D Physics.gravity, not Physics2D.gravity; e.g. scale 0.5 with -9.81 adds an
 			// upward 4.905.

@@ -111,7 +111,8 @@ public class SpecialDie : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A negative argument falls back to pointsOverride; 0 or below awards no points.
+	/// A negative argument falls back to pointsOverride, or to the points script's own amount when
+	/// pointsOverride is not above zero; 0 awards no points.
 	/// </summary>
 	public void Die(int overridePointsAmount = -1)
 	{
@@ -121,7 +122,7 @@ public class SpecialDie : MonoBehaviour
 		}
 		else
 		{
-			DoDie(pointsOverride);
+			DoDie(pointsOverride > 0 ? pointsOverride : -1);
 		}
 	}
 
@@ -140,7 +141,7 @@ public class SpecialDie : MonoBehaviour
 			CamShake.ShakeCam(Camera.main, shakeVariables);
 		}
 
-		if (points != null && deathPoints > 0)
+		if (points != null && deathPoints != 0)
 		{
 			points.RecordPointsForDestruction(deathPoints);
 		}

@@ -81,9 +81,9 @@ public class StarChain : StarChainBase
 
 				Star starCode = clone.GetComponent<Star>();
 				starCode.index = totalIndex;
-				// The star receives the raw verticalSpeed, not the clamped vSpeed, and recomputes
-				// its own velocity.
-				starCode.Setup(verticalSpeed, scrollSpeedEffect, horizontalSpeed);
+				// The star receives the clamped vSpeed with no scroll effect, so it does not
+				// subtract the scroll speed a second time.
+				starCode.Setup(vSpeed, 0, horizontalSpeed);
 				starCode.SetOwner(this);
 
 				StarInChain starInChain = clone.gameObject.AddComponent<StarInChain>();

@@ -198,7 +198,7 @@ public class UpdateSceneForPlayer : MonoBehaviour {
         setworldToCurrentCharacter();
     }
 
-    void OnDisable()
+    void OnDestroy()
     {
         LevelManager.onCharacterChanged.RemoveListener(setworldToCurrentCharacter);
     }

@@ -119,8 +119,9 @@ public class oldCoralController : MonoBehaviour {
 
     void SetUp(GameObject prefab, Direction side)
     {
-        // delete old ones first.
-        foreach (Transform child in myCoral) {
+        // delete old ones first, last child first so an immediate destroy skips none.
+        for (int i = myCoral.childCount - 1; i >= 0; i--) {
+            Transform child = myCoral.GetChild(i);
             // Destroy is deferred and DestroyImmediate is required outside play mode, so the call
             // is chosen by mode.
             if (!Application.isPlaying) {

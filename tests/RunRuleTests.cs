@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the run jobs rest on: local best scores, scroll speed stages and section stage picks.
+/// <summary>The rules the run jobs rest on: local best scores, scroll speed stages, a launched enemy's fall and section stage picks.
 /// (The retry and continue conditions need the scene: RunJobTests drive them through the host.)</summary>
 [Collection("SaveData")]
 public class RunRuleTests
@@ -32,6 +32,17 @@ public class RunRuleTests
         stage.AddTime(6f);
         Assert.True(stage.IsComplete());
         Assert.Equal(3f, stage.CurrentSpeed(), 4);
+    }
+
+    [Fact]
+    public void AForceLaunchedEnemyFallsAtItsGravityScale()
+    {
+        var enemy = new GameObject("Enemy");
+        new ShootType_Force { TakeOffVelocity = 0f, gravityScale = 0.5f }.FireEnemy(enemy, Direction.Left, false);
+        Time.timeScale = 1f;
+        EngineHost.Frame(0.1f);
+        Assert.Equal(0.5f * Physics2D.gravity.y * 0.1f, enemy.GetComponent<Rigidbody2D>().velocity.y, 3);
+        Object.Destroy(enemy);
     }
 
     [Fact]

@@ -147,7 +147,21 @@ public class SceneJobTests
             Assert.True(enemy.GetComponent<SpecialDie>().IsDead, "an enemy touching the special player dies");
             Assert.False(player.IsDead);
 
-            Frames(7f, true);
+            // On the frame the special ends (its manager goes), the speed starts easing back rather than jumping;
+            // a blowhole holding the speed then is not the special's exit.
+            float drop = 0f, last = ScrollManager.Instance.SpeedCurrent;
+            bool ended = false;
+            int frames = FramesUntil(() => !player.IsSpecial, true, 420, () =>
+            {
+                if (!ended && GameObject.Find("SpecialManager") == null)
+                {
+                    ended = true;
+                    drop = player.IsBlowhole ? 0f : last - ScrollManager.Instance.SpeedCurrent;
+                }
+                last = ScrollManager.Instance.SpeedCurrent;
+            });
+            Frames((420 - frames) / 60f, true);
+            Assert.True(ended && drop < 0.2f, "the speed eases back over the exit, not dropping by " + drop + " in a frame");
             Assert.False(player.IsSpecial);
             Assert.True(ScrollManager.Instance.SpeedCurrent < 3f, "speed " + ScrollManager.Instance.SpeedCurrent);
             Assert.Null(GameObject.Find("SpecialMeter"));
