@@ -163,7 +163,11 @@ public class Border : MonoBehaviour {
             return;
         }
 
-        // apply new material
+        // apply new material, in place of the copy an earlier call made
+        if (MaterialIsSet)
+        {
+            Destroy(BorderRenderer.sharedMaterial);
+        }
         BorderRenderer.sharedMaterial = new Material(baseMaterial);
 
         BorderRenderer.transform.localScale = new Vector3(1 * ScaleMultiplier, BorderRenderer.transform.localScale.y, 1);

@@ -14,6 +14,25 @@ public class AestheticSetter
 public class AestheticHolder
 {
     public List<AestheticSetter> AestheticObjects = new List<AestheticSetter>();
+
+    /// <summary>
+    /// Each entry takes the Aesthetic prefab of its number (Seaweed_02 takes Aesthetic_02) and sits at
+    /// the holder's position plus localPos, with z 0.
+    /// </summary>
+    public void CreateObjects(Transform holderObject)
+    {
+        for (int i = 0; i < AestheticObjects.Count; i++) {
+            ObjectPrefabHolder settings = ObjectPrefabHolder.Settings;
+            GameObject prefab = new[] { settings.Aesthetic_01, settings.Aesthetic_02, settings.Aesthetic_03 }[(int)AestheticObjects[i].type];
+            if (prefab != null) {
+                Vector3 position = holderObject.position + (Vector3)AestheticObjects[i].localPos;
+                position.z = 0;
+                GameObject.Instantiate(prefab, position, Quaternion.identity).transform.SetParent(holderObject);
+            } else {
+                Debug.LogError("[Aesthetic Holder] Calculation error, no prefab available!");
+            }
+        }
+    }
 }
 
 [Serializable]

@@ -440,8 +440,8 @@ public class GachaMachine : MonoBehaviour
                 _spunCharacter = excludeTheseCharacters[Random.Range(0, excludeTheseCharacters.Count)];
             }
             bool bIsExcluded = excludeTheseCharacters.Contains(_spunCharacter);
-            // Up to 6 steps back toward index 0; at index 0 it steps forward instead. The result
-            // may still be excluded once the steps run out.
+            // Up to 6 steps back, from index 0 round to the last. The result may still be excluded
+            // once the steps run out.
             for (int i = 5; bIsExcluded && i >= 0; i--)
             {
                 Debug.LogWarning(string.Format("Got {0}...", _spunCharacter.name));
@@ -451,7 +451,7 @@ public class GachaMachine : MonoBehaviour
                 }
                 else
                 {
-                    randomIndex++;
+                    randomIndex = _orderedCharacterList.Length - 1;
                 }
                 _spunCharacter = _orderedCharacterList[randomIndex];
                 bIsExcluded = excludeTheseCharacters.Contains(_spunCharacter);

@@ -127,6 +127,10 @@ public class OldSectionController : scrollableSection {
             if (coralHolder != null) {
                 coralHolder.CreateObjects(CoralHolderTransform, PositionScale);
             }
+
+            if (aestheticHolder != null) {
+                aestheticHolder.CreateObjects(AestheticHolderTransform);
+            }
         }
     }
 

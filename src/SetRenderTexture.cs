@@ -42,8 +42,8 @@ public class SetRenderTexture : MonoBehaviour
     /// </summary>
     public void DestroyRenderTexture()
     {
-        // Both destroys are deferred to the end of the frame. The camera's target texture is not
-        // released here.
+        // The destroys are deferred to the end of the frame; the camera's target texture goes too.
+        Destroy(MyCamera.targetTexture);
         Destroy(this);
         Destroy(MyRawImage);
     }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-/// <summary>The rules the run jobs rest on: local best scores, scroll speed stages, a launched enemy's fall and section stage picks.
+/// <summary>The rules the run jobs rest on: local best scores, scroll speed stages, a launched enemy's fall, a section's aesthetics and section stage picks.
 /// (The retry and continue conditions need the scene: RunJobTests drive them through the host.)</summary>
 [Collection("SaveData")]
 public class RunRuleTests
@@ -43,6 +43,30 @@ public class RunRuleTests
         EngineHost.Frame(0.1f);
         Assert.Equal(0.5f * Physics2D.gravity.y * 0.1f, enemy.GetComponent<Rigidbody2D>().velocity.y, 3);
         Object.Destroy(enemy);
+    }
+
+    [Fact]
+    public void AWakingSectionPlacesItsAestheticsInItsAestheticHolder()
+    {
+        if (ObjectPrefabHolder.Settings == null)
+        {
+            EngineHost.AddResource("ObjectPrefabSettings", ScriptableObject.CreateInstance<ObjectPrefabHolder>());
+        }
+        ObjectPrefabHolder.Settings.Aesthetic_02 = EngineHost.NewPrefab("Seaweed");
+        GameObject prefab = EngineHost.NewPrefab("Section"), border = new GameObject("Border");
+        border.transform.SetParent(prefab.transform, false);
+        border.AddComponent<MeshRenderer>();
+        var section = prefab.AddComponent<OldSectionController>();
+        section.MyBorder = border.AddComponent<Border>();
+        section.MyBorder.baseMaterial = new Material(Shader.Find("Sprites/Default")) { mainTexture = new Texture2D(64, 64) };
+        section.aestheticHolder.AestheticObjects.Add(new AestheticSetter { type = AestheticType.Seaweed_02, localPos = new Vector2(0.5f, 1f) });
+
+        GameObject placed = Object.Instantiate(prefab, new Vector3(0f, 10f, 0f), Quaternion.identity);
+        Transform seaweed = placed.transform.Find("Aesthetic").GetChild(0);
+        Assert.StartsWith("Seaweed", seaweed.name);
+        Assert.Equal(new Vector3(0.5f, 11f, 0f), seaweed.position);
+        ObjectPrefabHolder.Settings.Aesthetic_02 = null;
+        Object.Destroy(placed);
     }
 
     [Fact]
