@@ -134,7 +134,7 @@ public class AdManager : MonoBehaviour
         else
         {
             // A duplicate destroys itself and returns before the SDK is initialised a second time.
-            UnityEngine.Object.Destroy(base.gameObject);
+            UnityEngine.Object.Destroy(gameObject);
             return;
         }
         string advertisingIdentifier = SystemInfo.deviceUniqueIdentifier;
@@ -244,10 +244,9 @@ public class AdManager : MonoBehaviour
         // runs at once with true.
         if (SaveData.Instance.vipPass)
         {
-            string eventName = "VIP Bypass";
             Dictionary<string, object> dictionary = new Dictionary<string, object>();
             dictionary.Add("Type", type.ToString());
-            Analytics.CustomEvent(eventName, dictionary);
+            Analytics.CustomEvent("VIP Bypass", dictionary);
             SetLastAdTime(type, GetNowTime());
             callback(true);
         }
@@ -273,14 +272,13 @@ public class AdManager : MonoBehaviour
         SetLastAdTime(watchingAdType, GetNowTime());
         adsThisSession++;
         SaveData.Instance.adsWatched++;
-        string eventName = "ShowAd";
         IDictionary<string, object> dictionary = new Dictionary<string, object>();
         dictionary.Add("runs", SaveData.Instance.gamesPlayed);
         dictionary.Add("coins", SaveData.Instance.TotalStars);
         dictionary.Add("type", watchingAdType.ToString());
         dictionary.Add("num_ads", adsThisSession);
         dictionary.Add("num_ads_all", SaveData.Instance.adsWatched);
-        Analytics.CustomEvent(eventName, dictionary);
+        Analytics.CustomEvent("ShowAd", dictionary);
     }
 
     public void OnAdComplete()
@@ -289,7 +287,7 @@ public class AdManager : MonoBehaviour
         // The callback receives true only when the rewarded event came before the close.
         if (watchingAd && videoAdCallback != null)
         {
-            videoAdCallback(obj: adRewarded);
+            videoAdCallback(adRewarded);
         }
         watchingAd = false;
     }
@@ -315,12 +313,11 @@ public class AdManager : MonoBehaviour
         nextRunGap = UnityEngine.Random.Range(runGapMinInterstitials, runGapMaxInterstitials + 1);
         interstitialCallback = callback;
         MusicManager.Instance.PauseAllSound(false);
-        string eventName = "ShowInterstitial";
         IDictionary<string, object> dictionary = new Dictionary<string, object>();
         dictionary.Add("runs", SaveData.Instance.gamesPlayed);
         dictionary.Add("coins", SaveData.Instance.TotalStars);
         dictionary.Add("num_int", interstitialsThisSession);
-        Analytics.CustomEvent(eventName, dictionary);
+        Analytics.CustomEvent("ShowInterstitial", dictionary);
     }
 
     public bool CanShowInterstitial()
@@ -443,7 +440,7 @@ public class AdManager : MonoBehaviour
         MusicManager.Instance.PauseAllSound(true);
         if (videoAdCallback != null)
         {
-            videoAdCallback(obj: false);
+            videoAdCallback(false);
         }
     }
 
@@ -541,7 +538,7 @@ public class AdManager : MonoBehaviour
 
     public bool HasAnyAdBeenWatchedInLastSeconds(int numSeconds, DateTime now)
     {
-        return (now - lastAdView).TotalSeconds < (double)numSeconds;
+        return (now - lastAdView).TotalSeconds < numSeconds;
     }
 
     /// <summary>

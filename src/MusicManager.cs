@@ -11,7 +11,7 @@ public class MusicManager : MonoBehaviour
 {
   private const string ppKey_MusicOn = "musicKey";
   private const string ppKey_SFXOn = "sfxKey";
-  private static MusicManager m_instance = (MusicManager) null;
+  private static MusicManager m_instance = null;
   [Header("Audio Sources")]
   public AudioSource musicSource;
   public AudioSource buttonSource;
@@ -66,11 +66,11 @@ public class MusicManager : MonoBehaviour
   {
     get
     {
-      return PlayerPrefs.GetInt("musicKey", 1) == 1;
+      return PlayerPrefs.GetInt(ppKey_MusicOn, 1) == 1;
     }
     set
     {
-      PlayerPrefs.SetInt("musicKey", value ? 1 : 0);
+      PlayerPrefs.SetInt(ppKey_MusicOn, value ? 1 : 0);
       PlayerPrefs.Save();
       this.SetChanelMuteToggle(MusicManager.AudioChannels.Music, value);
     }
@@ -80,13 +80,13 @@ public class MusicManager : MonoBehaviour
   {
     get
     {
-      return PlayerPrefs.GetInt("sfxKey", 1) == 1;
+      return PlayerPrefs.GetInt(ppKey_SFXOn, 1) == 1;
     }
     // Unlike the music setter this does not call PlayerPrefs.Save, so the value only reaches disk
     // on a later save.
     set
     {
-      PlayerPrefs.SetInt("sfxKey", value ? 1 : 0);
+      PlayerPrefs.SetInt(ppKey_SFXOn, value ? 1 : 0);
       this.SetChanelMuteToggle(MusicManager.AudioChannels.SFX, value);
     }
   }
@@ -99,13 +99,13 @@ public class MusicManager : MonoBehaviour
   {
     get
     {
-      if ((UnityEngine.Object) MusicManager.m_instance == (UnityEngine.Object) null)
+      if (MusicManager.m_instance == null)
       {
         MusicManager.m_instance = UnityEngine.Object.FindObjectOfType<MusicManager>();
-        if ((UnityEngine.Object) MusicManager.m_instance != (UnityEngine.Object) null)
+        if (MusicManager.m_instance != null)
           MusicManager.m_instance.Init();
         else
-          Debug.LogError((object) "[Audio Manager] no music manager in scene!?");
+          Debug.LogError("[Audio Manager] no music manager in scene!?");
       }
       return MusicManager.m_instance;
     }
@@ -114,9 +114,9 @@ public class MusicManager : MonoBehaviour
   private void Awake()
   {
     // A second manager loaded with a new scene destroys itself and starts no music.
-    if ((UnityEngine.Object) MusicManager.Instance != (UnityEngine.Object) this)
+    if (MusicManager.Instance != this)
     {
-      UnityEngine.Object.Destroy((UnityEngine.Object) this.gameObject);
+      UnityEngine.Object.Destroy(this.gameObject);
       return;
     }
     if (!this.Music_isOn)
@@ -135,7 +135,7 @@ public class MusicManager : MonoBehaviour
 
   public static void PlayButtonSound(MusicManager.ButtonTypes buttonType)
   {
-    if (!((UnityEngine.Object) MusicManager.Instance != (UnityEngine.Object) null))
+    if (MusicManager.Instance == null)
       return;
     MusicManager.Instance.ButtonSound(buttonType);
   }
@@ -144,7 +144,7 @@ public class MusicManager : MonoBehaviour
   {
     // Button sounds are skipped when SFX is off; HUD effects below are not, relying on the SFX
     // mute snapshot instead.
-    if ((UnityEngine.Object) this.buttonSource == (UnityEngine.Object) null || !this.SFX_isOn)
+    if (this.buttonSource == null || !this.SFX_isOn)
       return;
     // Reset to the default group each time because StartGame switches this shared source to
     // startUIMixer.
@@ -173,14 +173,14 @@ public class MusicManager : MonoBehaviour
         break;
     }
     if (clipPitchVariance == null)
-      Debug.LogWarning((object) ("Button sound (" + (object) buttonType + ") has no audio clip"));
+      Debug.LogWarning("Button sound (" + buttonType + ") has no audio clip");
     else
       this.PlayVariedPitchClip(clipPitchVariance, this.buttonSource);
   }
 
   public static void PlayHudEffect(MusicManager.HudEffectSounds buttonType)
   {
-    if (!((UnityEngine.Object) MusicManager.Instance != (UnityEngine.Object) null))
+    if (MusicManager.Instance == null)
       return;
     MusicManager.Instance.HudEffect(buttonType);
   }
@@ -189,7 +189,7 @@ public class MusicManager : MonoBehaviour
   {
     // This checks buttonSource but plays on HudEffectsSource; a missing HUD source is caught by
     // PlayVariedPitchClip instead.
-    if ((UnityEngine.Object) this.buttonSource == (UnityEngine.Object) null)
+    if (this.buttonSource == null)
       return;
     MusicManager.AudioClipPitchVariance clipPitchVariance;
     switch (effectType)
@@ -205,19 +205,19 @@ public class MusicManager : MonoBehaviour
         break;
     }
     if (clipPitchVariance == null)
-      Debug.LogWarning((object) ("Hud effect sound (" + (object) effectType + ") has no audio clip"));
+      Debug.LogWarning("Hud effect sound (" + effectType + ") has no audio clip");
     else
       this.PlayVariedPitchClip(clipPitchVariance, this.HudEffectsSource);
   }
 
   private void Init()
   {
-    UnityEngine.Object.DontDestroyOnLoad((UnityEngine.Object) this);
+    UnityEngine.Object.DontDestroyOnLoad(this);
   }
 
   public static void SetSpecialMusic(bool on, bool isPlayerDead = false)
   {
-    if (!((UnityEngine.Object) MusicManager.Instance != (UnityEngine.Object) null))
+    if (MusicManager.Instance == null)
       return;
     if (on)
     {
@@ -247,22 +247,22 @@ public class MusicManager : MonoBehaviour
   /// </summary>
   private IEnumerator LoopMusic(float loopHeadstart, float loopFadeTime = 1f)
   {
-    if ((double) this.musicSource.clip.length - (double) loopHeadstart - (double) loopFadeTime < 0.0)
+    if (this.musicSource.clip.length - loopHeadstart - loopFadeTime < 0f)
       loopHeadstart = 0.0f;
     while (true)
     {
-      if ((double) this.musicSource.time + (double) loopHeadstart + (double) loopFadeTime >= (double) this.musicSource.clip.length)
+      if (this.musicSource.time + loopHeadstart + loopFadeTime >= this.musicSource.clip.length)
         this.musicSource = AudioCrossFade.CrossFade(this.musicSource, this.musicSource.clip, loopFadeTime, false, false, 0.0f);
-      yield return (object) null;
+      yield return null;
     }
   }
 
   public static void SetCurrentState(MusicManager.audioState state)
   {
-    if ((UnityEngine.Object) MusicManager.Instance != (UnityEngine.Object) null)
+    if (MusicManager.Instance != null)
       MusicManager.Instance.SetState(state);
     else
-      Debug.LogWarning((object) "No audio manager in scene!");
+      Debug.LogWarning("No audio manager in scene!");
   }
 
   /// <summary>
@@ -322,13 +322,13 @@ public class MusicManager : MonoBehaviour
   }
 
   /// <summary>
-  /// The pause flag is passed through as the channel's active flag; the overload below still keeps
-  /// a channel off while its player setting is off.
+  /// soundOn is passed through as each channel's active flag: false silences both, true brings them
+  /// back; the overload below still keeps a channel off while its player setting is off.
   /// </summary>
-  public void PauseAllSound(bool pause)
+  public void PauseAllSound(bool soundOn)
   {
-    this.SetChanelMuteToggle(MusicManager.AudioChannels.Music, pause);
-    this.SetChanelMuteToggle(MusicManager.AudioChannels.SFX, pause);
+    this.SetChanelMuteToggle(MusicManager.AudioChannels.Music, soundOn);
+    this.SetChanelMuteToggle(MusicManager.AudioChannels.SFX, soundOn);
   }
 
   /// <summary>
@@ -374,15 +374,15 @@ public class MusicManager : MonoBehaviour
     MusicManager.AudioClipPitchVariance variedClip,
     AudioSource source)
   {
-    if ((UnityEngine.Object) source == (UnityEngine.Object) null || variedClip == null)
+    if (source == null || variedClip == null)
     {
-      Debug.LogError((object) "missing clip or audio source, cant play");
+      Debug.LogError("missing clip or audio source, cant play");
     }
     else
     {
       // Pitch is 1 plus a random offset in [-pitchRange, pitchRange]; pitchRange 0.1 gives 0.9 to
       // 1.1. Zero or negative range plays at normal pitch.
-      source.pitch = (double) variedClip.pitchRange > 0.0 ? 1f + UnityEngine.Random.Range(-variedClip.pitchRange, variedClip.pitchRange) : 1f;
+      source.pitch = variedClip.pitchRange > 0f ? 1f + UnityEngine.Random.Range(-variedClip.pitchRange, variedClip.pitchRange) : 1f;
       source.PlayOneShot(variedClip.clip);
     }
   }
@@ -393,9 +393,9 @@ public class MusicManager : MonoBehaviour
   /// </summary>
   public void PlayIsolatedClip(AudioClip clip, float pitch = 1f)
   {
-    if ((UnityEngine.Object) clip == (UnityEngine.Object) null)
+    if (clip == null)
     {
-      Debug.LogError((object) "missing clip, cant play");
+      Debug.LogError("missing clip, cant play");
     }
     else
     {
