@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class PointsRecorder : MonoBehaviour
 {
-  private static PointsRecorder _mInstace = (PointsRecorder) null;
+  private static PointsRecorder _mInstace = null;
   /// <summary>
   /// Once any instance is destroyed, Instance returns null instead of creating a new holder during
   /// shutdown.
@@ -21,12 +21,12 @@ public class PointsRecorder : MonoBehaviour
   {
     get
     {
-      if ((UnityEngine.Object) PointsRecorder._mInstace == (UnityEngine.Object) null)
+      if (PointsRecorder._mInstace == null)
       {
         if (PointsRecorder.applicationIsQuitting)
-          return (PointsRecorder) null;
+          return null;
         PointsRecorder._mInstace = UnityEngine.Object.FindObjectOfType<PointsRecorder>();
-        if ((UnityEngine.Object) PointsRecorder._mInstace == (UnityEngine.Object) null)
+        if (PointsRecorder._mInstace == null)
           new GameObject("Point Holder").AddComponent<PointsRecorder>().SetAsInstance();
       }
       return PointsRecorder._mInstace;
@@ -40,18 +40,18 @@ public class PointsRecorder : MonoBehaviour
 
   private void SetAsInstance()
   {
-    if ((UnityEngine.Object) PointsRecorder._mInstace != (UnityEngine.Object) null)
+    if (PointsRecorder._mInstace != null)
     {
-      if ((UnityEngine.Object) PointsRecorder._mInstace == (UnityEngine.Object) this)
+      if (PointsRecorder._mInstace == this)
       {
-        UnityEngine.Object.DontDestroyOnLoad((UnityEngine.Object) this);
+        UnityEngine.Object.DontDestroyOnLoad(this);
       }
       else
       {
-        Debug.LogError((object) "[Points Recorder] There should not be multiple instances of this class in scene!");
+        Debug.LogError("[Points Recorder] There should not be multiple instances of this class in scene!");
         // DestroyImmediate removes the duplicate at once so it cannot receive round updates this
         // frame.
-        UnityEngine.Object.DestroyImmediate((UnityEngine.Object) this.gameObject);
+        UnityEngine.Object.DestroyImmediate(this.gameObject);
       }
     }
     else
@@ -149,7 +149,7 @@ public class PointsRecorder : MonoBehaviour
     }
     SaveData.Instance.statScore.LogStat(this.Points);
     SaveData.Instance.statStars.LogStat(this.Stars);
-    Debug.LogWarning((object) string.Format("Stats: Run {2}, Avg Score {0:0.0}, Avg Stars {1:0.0}", (object) SaveData.Instance.statScore.GetAverage(), (object) SaveData.Instance.statStars.GetAverage(), (object) SaveData.Instance.gamesPlayed));
+    Debug.LogWarning(string.Format("Stats: Run {2}, Avg Score {0:0.0}, Avg Stars {1:0.0}", SaveData.Instance.statScore.GetAverage(), SaveData.Instance.statStars.GetAverage(), SaveData.Instance.gamesPlayed));
     SaveData.Instance.AddNewLocalScore(this.Points);
     SaveData.Instance.SetDirty();
   }
