@@ -83,7 +83,7 @@ public class LevelManager : MonoBehaviour
     {
         CharacterAsset asset = CharacterManager.CurrentCharacter();
 
-        GameObject pgo = Instantiate(player_Prefab, position, Quaternion.identity) as GameObject;
+        GameObject pgo = Instantiate(player_Prefab, position, Quaternion.identity);
         // The character asset configures the fresh instance before the PlayerController is fetched
         // from it.
         asset.SetupPlayerObject(pgo, false);

@@ -204,7 +204,7 @@ public class LocalPointSetter : MonoBehaviour {
 
 		// Clones this whole object, including its current point position, before the new copy is
 		// repositioned.
-		GameObject obj = Instantiate (this.gameObject, parent) as GameObject;
+		GameObject obj = Instantiate (this.gameObject, parent);
 
 		LocalPointSetter newObj = obj.GetComponent<LocalPointSetter> ();
 		newObj.transform.localPosition = atLocalPoint;
@@ -231,7 +231,7 @@ public class LocalPointSetter : MonoBehaviour {
 		foreach (Transform childPoint in setter.point)
 			Destroy(childPoint.gameObject);
 		
-		GameObject child = Instantiate(childprefab, setter.point) as GameObject;
+		GameObject child = Instantiate(childprefab, setter.point);
 		// Reset so the child sits exactly on the point and is not distorted by the prefab's own
 		// transform values.
 		child.transform.localPosition = Vector3.zero;

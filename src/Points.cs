@@ -91,7 +91,7 @@ public class Points : MonoBehaviour {
 
 		if (pointsPrefab != null) {
 			var spawnTransform = pointsSpawnPoint == null ? this.transform : pointsSpawnPoint;
-			var pointsFx = (GameObject)Instantiate (pointsPrefab, spawnTransform.position, Quaternion.identity);
+			var pointsFx = Instantiate (pointsPrefab, spawnTransform.position, Quaternion.identity);
 			var pointsText = pointsFx.GetComponent<PointsTextMesh> ();
 			if (pointsText != null) {
 				pointsText.SetValue (string.Format ("{0}{1}", this.addBeforeNumber, this.points));

@@ -75,7 +75,7 @@ public class Star : MonoBehaviour {
 			if (points > 0) {
 				PointsRecorder.Instance.AddPoints (points);
 
-				GameObject p = Instantiate(pointsPrefab, transform.position, Quaternion.identity) as GameObject;
+				GameObject p = Instantiate(pointsPrefab, transform.position, Quaternion.identity);
 				p.transform.GetChild (0).GetComponent<TextMesh> ().text = points.ToString();
 			}
 

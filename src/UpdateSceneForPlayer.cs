@@ -290,7 +290,7 @@ public class UpdateSceneForPlayer : MonoBehaviour {
         // The old background is replaced in the same spot; the position is read before Destroy.
         Vector3 posToSetNewBG = backgroundObject.transform.position;
         Destroy (backgroundObject);
-        backgroundObject = Instantiate (toSetBackgroundPrefab, posToSetNewBG, Quaternion.identity) as GameObject;
+        backgroundObject = Instantiate (toSetBackgroundPrefab, posToSetNewBG, Quaternion.identity);
         if(backgroundObject != null){
         backGroundRenderer = backgroundObject.GetComponent<Renderer>();
         }
