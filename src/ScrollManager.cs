@@ -426,7 +426,7 @@ public class ScrollManager : MonoBehaviour
         public float GetDifficultySpeed()
         {
             float difficultyFinalSpeed = 0;
-            float fScoreFactor = (float)(SaveData.Instance.statScore.NormalisedAverage());
+            float fScoreFactor = SaveData.Instance.statScore.NormalisedAverage();
 
             if (fScoreFactor > 0)
             {
