@@ -258,7 +258,7 @@ public class GameManager : MonoBehaviour
 
 		if (!SaveData.Instance.FreeGiftAvailable) {
 			if ((SaveData.Instance.NextFreeChest - now).TotalMinutes > 0) {
-			ScheduleLocalNotificationDate (SaveData.Instance.NextFreeChest, title, LocM.inst.GetLocalizedStringRaw ("NOTE_GIFT_1"), string.Empty, string.Empty, 0);
+			ScheduleLocalNotificationDate (SaveData.Instance.NextFreeChest, title, LocM.inst.GetLocalizedStringRaw ("NOTE_GIFT_1"), string.Empty, string.Empty, (int)NotificationType.FREE_GIFT_1);
 			}
 		}
 
@@ -267,11 +267,11 @@ public class GameManager : MonoBehaviour
 		DateTime dateTarget = new DateTime(now.Year, now.Month, now.Day, 10, 0, 0);
 
 		dateTarget = dateTarget.AddDays (3); // 3 days from today
-		ScheduleLocalNotificationDate (dateTarget, title, LocM.inst.GetLocalizedStringRaw("NOTE_GIFT_2"), string.Empty, string.Empty, 1);
+		ScheduleLocalNotificationDate (dateTarget, title, LocM.inst.GetLocalizedStringRaw("NOTE_GIFT_2"), string.Empty, string.Empty, (int)NotificationType.FREE_GIFT_2);
 		dateTarget = dateTarget.AddDays (2); // 5 days from today
-		ScheduleLocalNotificationDate (dateTarget, title,  LocM.inst.GetLocalizedStringRaw("NOTE_GIFT_3"), string.Empty, string.Empty, 2);
+		ScheduleLocalNotificationDate (dateTarget, title,  LocM.inst.GetLocalizedStringRaw("NOTE_GIFT_3"), string.Empty, string.Empty, (int)NotificationType.FREE_GIFT_3);
 		dateTarget = dateTarget.AddDays (2); // 7 days from today
-		ScheduleLocalNotificationDate (dateTarget, title,  LocM.inst.GetLocalizedStringRaw("NOTE_GIFT_4"), string.Empty, string.Empty, 3);
+		ScheduleLocalNotificationDate (dateTarget, title,  LocM.inst.GetLocalizedStringRaw("NOTE_GIFT_4"), string.Empty, string.Empty, (int)NotificationType.FREE_GIFT_4);
 
 	}
 
