@@ -122,7 +122,7 @@ public class Shooter_ForceBased : ShooterBase
 
         rb.angularDrag = 0;
 
-        rb.velocity = (Vector2)(FireVelocity_SideSpecific(fromSide) * scrollMultiplier);
+        rb.velocity = FireVelocity_SideSpecific(fromSide) * scrollMultiplier;
 
         if (worldSpace)
         {

@@ -71,7 +71,7 @@ public class SpriteShatter : MonoBehaviour {
 
 				// Maps each piece from sheet pixels to local units, using the source sprite's
 				// pixels per unit, so the pieces line up with the whole sprite.
-				Vector3 pos = (Vector3)( ( -MyRenderer.sprite.pivot + explodedSprites[ i ].pivot + new Vector2( offsetX, offsetY ) ) / MyRenderer.sprite.pixelsPerUnit );
+				Vector3 pos = ( -MyRenderer.sprite.pivot + explodedSprites[ i ].pivot + new Vector2( offsetX, offsetY ) ) / MyRenderer.sprite.pixelsPerUnit;
 
 				SpriteRenderer newRenderer = new GameObject( explodedSprites[ i ].name ).AddComponent<SpriteRenderer>();
 
@@ -84,7 +84,7 @@ public class SpriteShatter : MonoBehaviour {
 
 				// The column index comes from the x offset divided by the piece width, e.g. 96/32
 				// gives 3.
-				int row = Mathf.RoundToInt(offsetX / (float)explodedSprites[i].rect.width);
+				int row = Mathf.RoundToInt(offsetX / explodedSprites[i].rect.width);
 				
 				if ((row > rowStayDepth) || (row == rowStayDepth && Random.Range (0, 2) == 0)) {
 
