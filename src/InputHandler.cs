@@ -76,15 +76,11 @@ public class InputHandler : MonoBehaviour
     /// </summary>
     public static Direction GetInputStarted()
     {
-        Direction direction = getTouchDirectionStarted();
-
-        return direction;
+        return getTouchDirectionStarted();
     }
 
     public static Direction GetInput()
     {
-        Direction direction = getTouchDirection();
-
-        return direction;
+        return getTouchDirection();
     }
 }
