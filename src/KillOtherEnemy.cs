@@ -60,8 +60,7 @@ public class KillOtherEnemy : MonoBehaviour
         {
             return;
         }
-        SpecialDie.ObstacleType myType = ownDie.MyType;
-        if (myType != SpecialDie.ObstacleType.Crab)
+        if (ownDie.MyType != SpecialDie.ObstacleType.Crab)
         {
         }
         else if (other.MyType == SpecialDie.ObstacleType.Jelly)
