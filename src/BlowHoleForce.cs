@@ -565,24 +565,24 @@ public class BlowHoleForce : StarChainBase
         for (int i = 0; i < numberOfStars; ++i)
         {
 
-            GameObject clone2 = Instantiate(starPrefab, transform.position, Quaternion.identity);
-            clone2.transform.parent = transform.parent;
-            clone2.transform.position = getPosition(i);
-            Star star = clone2.GetComponent<Star>();
+            GameObject clone = Instantiate(starPrefab, transform.position, Quaternion.identity);
+            clone.transform.parent = transform.parent;
+            clone.transform.position = getPosition(i);
+            Star star = clone.GetComponent<Star>();
             star.index = totalIndex;
-            StarInChain sic2 = clone2.AddComponent<StarInChain>();
-            sic2.starChain = this;
-            sic2.index = totalIndex;
+            StarInChain sic = clone.AddComponent<StarInChain>();
+            sic.starChain = this;
+            sic.index = totalIndex;
 
-            clone2.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
+            clone.GetComponent<Rigidbody2D>().velocity = Vector2.zero;
             // Only the first star is visible and collectable; each later one is revealed when the
             // previous is collected.
             if (totalIndex > 0)
             {
-                SpriteRenderer spriteRenderer = clone2.GetComponentInChildren<Star>().clamSprite;
+                SpriteRenderer spriteRenderer = clone.GetComponentInChildren<Star>().clamSprite;
                 spriteRenderer.enabled = false;
 
-                Collider2D coll2d = clone2.GetComponent<Collider2D>();
+                Collider2D coll2d = clone.GetComponent<Collider2D>();
                 coll2d.enabled = false;
             }
 
@@ -590,7 +590,7 @@ public class BlowHoleForce : StarChainBase
             // star.
             if (totalIndex > 1)
             {
-                foreach (Transform child in clone2.transform)
+                foreach (Transform child in clone.transform)
                 {
                     if (SPARKLE_GAME_OBJECT_NAME.Equals(child.name))
                     {
@@ -600,7 +600,7 @@ public class BlowHoleForce : StarChainBase
                 }
             }
 
-            starsInChain.Add(clone2);
+            starsInChain.Add(clone);
 
             totalIndex++;
             // Spawning pauses a frame after every second star to spread the instantiation cost.
