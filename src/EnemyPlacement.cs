@@ -76,7 +76,7 @@ public class CoralHolder
     /// The spawn is the parent's world position plus localPos, with z forced to 0 by default.
     /// oldCoralController sets the look and may destroy the spawned object.
     /// </summary>
-    private void CreateCoralPrefab(GameObject prefab, CoralSetter info, Transform parent, float scalebool, bool zeroZ = true)
+    private void CreateCoralPrefab(GameObject prefab, CoralSetter info, Transform parent, float scale, bool zeroZ = true)
     {
         Vector3 parentPos = (parent != null) ? parent.position : Vector3.zero;
         Vector3 position = parentPos + (Vector3)info.localPos;
