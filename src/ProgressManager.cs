@@ -7,7 +7,7 @@ using UnityEngine;
 /// </summary>
 public class ProgressManager : MonoBehaviour
 {
-  private static ProgressManager _mInstace = (ProgressManager) null;
+  private static ProgressManager _mInstace = null;
   [SerializeField]
   [Tooltip("Number of points required when the player has completed all the levels in the list below")]
   private int defaultPointsIncrement;
@@ -20,10 +20,10 @@ public class ProgressManager : MonoBehaviour
   {
     get
     {
-      if ((UnityEngine.Object) ProgressManager._mInstace == (UnityEngine.Object) null)
+      if (ProgressManager._mInstace == null)
       {
         ProgressManager._mInstace = UnityEngine.Object.FindObjectOfType<ProgressManager>();
-        if ((UnityEngine.Object) ProgressManager._mInstace == (UnityEngine.Object) null)
+        if (ProgressManager._mInstace == null)
           new GameObject("Progress Manager").AddComponent<ProgressManager>().SetAsInstance();
       }
       return ProgressManager._mInstace;
@@ -37,12 +37,12 @@ public class ProgressManager : MonoBehaviour
 
   private void SetAsInstance()
   {
-    if ((UnityEngine.Object) ProgressManager._mInstace != (UnityEngine.Object) null)
+    if (ProgressManager._mInstace != null)
     {
-      if ((UnityEngine.Object) ProgressManager._mInstace == (UnityEngine.Object) this)
+      if (ProgressManager._mInstace == this)
         return;
-      Debug.LogError((object) "[Progress Manager] There should not be multiple instances of this class in scene!");
-      UnityEngine.Object.DestroyImmediate((UnityEngine.Object) this.gameObject);
+      Debug.LogError("[Progress Manager] There should not be multiple instances of this class in scene!");
+      UnityEngine.Object.DestroyImmediate(this.gameObject);
     }
     else
       ProgressManager._mInstace = this;
@@ -101,11 +101,11 @@ public class ProgressManager : MonoBehaviour
     // Counts increments past the end of the list. With a 297000 maximum and 4000 increment, 297000
     // gives 0, bumped to 1, so level list count + 1 ending at 301000; 299000 gives 0.5, rounded up
     // to 1, the same level.
-    float num1 = (float) (totalScore - this.maxAccumulatedPoints) / (float) this.defaultPointsIncrement;
+    float num1 = (float) (totalScore - this.maxAccumulatedPoints) / this.defaultPointsIncrement;
     int num2 = Mathf.CeilToInt(num1);
     // An exact multiple has just reached the threshold, so it belongs to the following level,
     // matching the strict comparison in getLevel.
-    if ((double) num1 % 1.0 == 0.0)
+    if (num1 % 1.0 == 0.0)
       ++num2;
     int levelNumber = num2 + this.levels.Count;
     int num3 = this.maxAccumulatedPoints + num2 * this.defaultPointsIncrement;
@@ -149,9 +149,9 @@ public class ProgressManager : MonoBehaviour
   private void TestNextLevel(int currentTotal, int newPointsThisRound, bool expectedResult)
   {
     if (expectedResult == this.nextLevelAcheived(currentTotal, newPointsThisRound))
-      Debug.Log((object) "<color=green>PASS</color>");
+      Debug.Log("<color=green>PASS</color>");
     else
-      Debug.Log((object) ("<color=red>FAILED expected " + (object) expectedResult + " returned " + (object) this.nextLevelAcheived(currentTotal, newPointsThisRound) + " for values currentTotal=" + (object) currentTotal + " newPointsThisRound=" + (object) newPointsThisRound + "</color>"));
+      Debug.Log("<color=red>FAILED expected " + expectedResult + " returned " + this.nextLevelAcheived(currentTotal, newPointsThisRound) + " for values currentTotal=" + currentTotal + " newPointsThisRound=" + newPointsThisRound + "</color>");
   }
 
   private void TestGetLevel()
@@ -179,13 +179,13 @@ public class ProgressManager : MonoBehaviour
   private void TestGetLevel(string testTitle, int totalScore, int expectedLevelNumber)
   {
     if (expectedLevelNumber == this.getLevel(totalScore).levelNumber)
-      Debug.Log((object) ("<color=green>" + testTitle + " - PASS</color>"));
+      Debug.Log("<color=green>" + testTitle + " - PASS</color>");
     else
-      Debug.Log((object) ("<color=red>" + testTitle + " - FAILED expected " + (object) expectedLevelNumber + " returned " + (object) this.getLevel(totalScore).levelNumber + " for values totalScore=" + (object) totalScore + "</color>"));
+      Debug.Log("<color=red>" + testTitle + " - FAILED expected " + expectedLevelNumber + " returned " + this.getLevel(totalScore).levelNumber + " for values totalScore=" + totalScore + "</color>");
   }
 
   private void PrintLevelDetails(Level level, string name)
   {
-    Debug.Log((object) (name + " Level Number = " + (object) level.levelNumber + " pointsRequired = " + (object) level.pointsRequired + " accumulatedPoints = " + (object) level.accumulatedPoints + " reward weight = " + (object) level.rewardWeight));
+    Debug.Log(name + " Level Number = " + level.levelNumber + " pointsRequired = " + level.pointsRequired + " accumulatedPoints = " + level.accumulatedPoints + " reward weight = " + level.rewardWeight);
   }
 }
