@@ -60,13 +60,13 @@ public class ProgressManager : MonoBehaviour
   /// </summary>
   private void populateAccumulatedPoints()
   {
-    int num = 0;
+    int runningTotal = 0;
     for (int index = 0; index < this.levels.Count; ++index)
     {
-      num += this.levels[index].pointsRequired;
-      this.levels[index].accumulatedPoints = num;
+      runningTotal += this.levels[index].pointsRequired;
+      this.levels[index].accumulatedPoints = runningTotal;
     }
-    this.maxAccumulatedPoints = num;
+    this.maxAccumulatedPoints = runningTotal;
   }
 
   /// <summary>
@@ -89,9 +89,9 @@ public class ProgressManager : MonoBehaviour
   /// Indexes the list by position, not by levelNumber; out-of-range indexes fall back to a
   /// generated level.
   /// </summary>
-  public Level GetLevelFromLevel(int l, int totalScore)
+  public Level GetLevelFromLevel(int levelIndex, int totalScore)
   {
-    return l >= 0 && l < this.levels.Count ? this.levels[l] : this.MakeNewlevel(totalScore);
+    return levelIndex >= 0 && levelIndex < this.levels.Count ? this.levels[levelIndex] : this.MakeNewlevel(totalScore);
   }
 
   private Level MakeNewlevel(int totalScore)
@@ -101,19 +101,19 @@ public class ProgressManager : MonoBehaviour
     // Counts increments past the end of the list. With a 297000 maximum and 4000 increment, 297000
     // gives 0, bumped to 1, so level list count + 1 ending at 301000; 299000 gives 0.5, rounded up
     // to 1, the same level.
-    float num1 = (float) (totalScore - this.maxAccumulatedPoints) / this.defaultPointsIncrement;
-    int num2 = Mathf.CeilToInt(num1);
+    float incrementsPastEnd = (float) (totalScore - this.maxAccumulatedPoints) / this.defaultPointsIncrement;
+    int levelsPastEnd = Mathf.CeilToInt(incrementsPastEnd);
     // An exact multiple has just reached the threshold, so it belongs to the following level,
     // matching the strict comparison in getLevel.
-    if (num1 % 1.0 == 0.0)
-      ++num2;
-    int levelNumber = num2 + this.levels.Count;
-    int num3 = this.maxAccumulatedPoints + num2 * this.defaultPointsIncrement;
+    if (incrementsPastEnd % 1.0 == 0.0)
+      ++levelsPastEnd;
+    int levelNumber = levelsPastEnd + this.levels.Count;
+    int threshold = this.maxAccumulatedPoints + levelsPastEnd * this.defaultPointsIncrement;
     return new Level()
     {
       levelNumber = levelNumber,
       pointsRequired = this.defaultPointsIncrement,
-      accumulatedPoints = num3,
+      accumulatedPoints = threshold,
       rewardWeight = 1f
     };
   }
