@@ -176,9 +176,7 @@ public class ScreenshotManager : MonoBehaviour
             string fname = string.Format("{0}/happy.jpg", Application.persistentDataPath);
             byte[] bytes = screenshotT.EncodeToJPG(85);
 
-            string path = fname;
-
-            File.WriteAllBytes(path, bytes);
+            File.WriteAllBytes(fname, bytes);
             bytes = null;
 
             RenderTexture.ReleaseTemporary(ssRT);
@@ -213,11 +211,11 @@ public class ScreenshotManager : MonoBehaviour
 
             if (quadrant > 2.1f) // HUGE
             {
-                startY = Mathf.RoundToInt((float)screenshotT.height * 0.6f);
+                startY = Mathf.RoundToInt(screenshotT.height * 0.6f);
             }
             else if (quadrant > 1.06f) // HAPPY
             {
-                startY = Mathf.RoundToInt((float)screenshotT.height * 0.3f);
+                startY = Mathf.RoundToInt(screenshotT.height * 0.3f);
             }
             else
             {
