@@ -207,7 +207,7 @@ public class ScreenshotManager : MonoBehaviour
             // The crop is a third of the image height; the start row moves up to 0.3 or 0.6 of the
             // height for larger quadrant values, for example 1920 rows gives 640 rows starting at
             // 576 or 1152.
-            int y2 = screenshotT.height / 3;
+            int cropHeight = screenshotT.height / 3;
 
             if (quadrant > 2.1f) // HUGE
             {
@@ -221,13 +221,13 @@ public class ScreenshotManager : MonoBehaviour
             {
                 startY = 0;
             }
-            Debug.Log("Screenshot y " + quadrant + " startY " + startY + " height " + y2);
+            Debug.Log("Screenshot y " + quadrant + " startY " + startY + " height " + cropHeight);
             Debug.Log(string.Format("ScreenshotT ({0}.{1})", screenshotT.width, screenshotT.height));
-            Color[] pixels = screenshotT.GetPixels(0, startY, screenshotT.width, y2);
+            Color[] pixels = screenshotT.GetPixels(0, startY, screenshotT.width, cropHeight);
 
             // The width comes from Screen.width, so it must match the screenshot width for
             // SetPixels to fit.
-            Texture2D newAspect = new Texture2D(Screen.width, y2);
+            Texture2D newAspect = new Texture2D(Screen.width, cropHeight);
             newAspect.SetPixels(pixels);
             newAspect.Apply();
 
