@@ -240,7 +240,7 @@ namespace Mirevik.Utilities
 
         public static bool TryLoad<T>(string name, out T returnedClass, string folderName = saveFolderName, string extension = saveFileExtension, SaveType directoryType = SaveType.PersistantData) where T : class
         {
-            T test = null;
+            T deserializedClass = null;
             byte[] saveBytes = null;
             BinaryFormatter bf = null;
 
@@ -267,7 +267,7 @@ namespace Mirevik.Utilities
                     {
                         mem.Write(saveBytes, 0, saveBytes.Length);
                         mem.Seek(0, SeekOrigin.Begin);
-                        test = (T)bf.Deserialize(mem);
+                        deserializedClass = (T)bf.Deserialize(mem);
                     }
                     catch (Exception e)
 
@@ -278,9 +278,9 @@ namespace Mirevik.Utilities
                 }
             }
 
-            if (test != null)
+            if (deserializedClass != null)
             {
-                returnedClass = test;
+                returnedClass = deserializedClass;
                 return true;
             }
             else
@@ -328,21 +328,21 @@ namespace Mirevik.Utilities
             Debug.Log("#if UNITY_ANDROID && !UNITY_EDITOR");
 
             SaveData cloud = null;
-            string tmRaw = string.Empty;
+            string cloudTextVal = string.Empty;
 
-            tmRaw = FirebaseManager.Instance.LoadedData;
+            cloudTextVal = FirebaseManager.Instance.LoadedData;
             if (!string.IsNullOrEmpty(FirebaseManager.Instance.LoadedData))
             {
                 Debug.Log("~~~ DataCloud is " + localTextVal);
             }
 
-            if (!string.IsNullOrEmpty(tmRaw))
+            if (!string.IsNullOrEmpty(cloudTextVal))
             {
-                Debug.Log(string.IsNullOrEmpty(tmRaw));
+                Debug.Log(string.IsNullOrEmpty(cloudTextVal));
 
                 try
                 {
-                    TinyJSON.JSON.Load(tmRaw).Make<SaveData>(out cloud);
+                    TinyJSON.JSON.Load(cloudTextVal).Make<SaveData>(out cloud);
                 }
                 catch (Exception e)
                 {
