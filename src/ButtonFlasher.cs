@@ -14,10 +14,10 @@ public class ButtonFlasher : Button
 	{
 		// Flashing runs only in the Normal state, so hovering, pressing or selecting hides the
 		// flasher.
-		bool _isHighlighted = currentSelectionState == SelectionState.Normal;
-		if (flasher.activeSelf != _isHighlighted)
-		{ flasher.SetActive(_isHighlighted); }
+		bool isFlashing = currentSelectionState == SelectionState.Normal;
+		if (flasher.activeSelf != isFlashing)
+		{ flasher.SetActive(isFlashing); }
 		// PingPong swings 0 to 1 and back; values below minAlpha are held at minAlpha.
-		if(_isHighlighted) flasherCanvas.alpha = Mathf.Clamp(Mathf.PingPong(Time.time * flashSpeed, time), minAlpha, 1);
+		if(isFlashing) flasherCanvas.alpha = Mathf.Clamp(Mathf.PingPong(Time.time * flashSpeed, time), minAlpha, 1);
 	}
 }
