@@ -176,9 +176,7 @@ public class ScreenshotManager : MonoBehaviour
             string fname = string.Format("{0}/happy.jpg", Application.persistentDataPath);
             byte[] bytes = screenshotT.EncodeToJPG(85);
 
-            string path = fname;
-
-            File.WriteAllBytes(path, bytes);
+            File.WriteAllBytes(fname, bytes);
             bytes = null;
 
             RenderTexture.ReleaseTemporary(ssRT);
@@ -209,27 +207,27 @@ public class ScreenshotManager : MonoBehaviour
             // The crop is a third of the image height; the start row moves up to 0.3 or 0.6 of the
             // height for larger quadrant values, for example 1920 rows gives 640 rows starting at
             // 576 or 1152.
-            int y2 = screenshotT.height / 3;
+            int cropHeight = screenshotT.height / 3;
 
             if (quadrant > 2.1f) // HUGE
             {
-                startY = Mathf.RoundToInt((float)screenshotT.height * 0.6f);
+                startY = Mathf.RoundToInt(screenshotT.height * 0.6f);
             }
             else if (quadrant > 1.06f) // HAPPY
             {
-                startY = Mathf.RoundToInt((float)screenshotT.height * 0.3f);
+                startY = Mathf.RoundToInt(screenshotT.height * 0.3f);
             }
             else
             {
                 startY = 0;
             }
-            Debug.Log("Screenshot y " + quadrant + " startY " + startY + " height " + y2);
+            Debug.Log("Screenshot y " + quadrant + " startY " + startY + " height " + cropHeight);
             Debug.Log(string.Format("ScreenshotT ({0}.{1})", screenshotT.width, screenshotT.height));
-            Color[] pixels = screenshotT.GetPixels(0, startY, screenshotT.width, y2);
+            Color[] pixels = screenshotT.GetPixels(0, startY, screenshotT.width, cropHeight);
 
             // The width comes from Screen.width, so it must match the screenshot width for
             // SetPixels to fit.
-            Texture2D newAspect = new Texture2D(Screen.width, y2);
+            Texture2D newAspect = new Texture2D(Screen.width, cropHeight);
             newAspect.SetPixels(pixels);
             newAspect.Apply();
 
