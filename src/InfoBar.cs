@@ -293,13 +293,13 @@ public class InfoBar : MonoBehaviour
             _stageTotal   = stageTotal;
             _valsInit     = true;
 
-            var i = -1;
-            var j = -1;
+            var lastRoundSession = -1;
+            var lastRoundTotal = -1;
 
             // The random roll only runs when both condition sets pass, because && short-circuits.
             // For example, randomChance 0.25 means about one show in four.
-            return conditionsSession.ConditionsMet( roundSession, i, stageSession ) &&
-            CoonditionsTotal.ConditionsMet(roundTotal, j, stageTotal) &&
+            return conditionsSession.ConditionsMet( roundSession, lastRoundSession, stageSession ) &&
+            CoonditionsTotal.ConditionsMet(roundTotal, lastRoundTotal, stageTotal) &&
             Random.value <= this.randomChance;
         }
 
