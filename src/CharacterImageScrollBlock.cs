@@ -209,7 +209,7 @@ public class CharacterImageScrollBlock
 		// make block
 		RectTransform rect = RectForCharacters(characters.Length, new Vector2(0.5f, 0.5f), name);
 		// worldPositionStays false keeps the copy's layout relative to the main block.
-		rect.SetParent((RectTransform)parentTransform, false);
+		rect.SetParent(parentTransform, false);
 		rect.anchoredPosition = anchoredPosition;
 
 		// add grid layout group (this handles the image positions)
