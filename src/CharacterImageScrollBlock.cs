@@ -229,10 +229,10 @@ public class CharacterImageScrollBlock
 	
 	private Image[] MakeCharacterImagesAll (CharacterAsset[] characters)
 	{
-		Image[] i = new Image[characters.Length];
+		Image[] images = new Image[characters.Length];
 
-		for (int j = 0  ;   j < characters.Length;   j++) { i[j] = MakeCharacterImage(characters[j], ":" + j); }
-		return i;
+		for (int j = 0  ;   j < characters.Length;   j++) { images[j] = MakeCharacterImage(characters[j], ":" + j); }
+		return images;
 	}
 
 	private Image MakeCharacterImage (CharacterAsset character, string nameAddition = "")
