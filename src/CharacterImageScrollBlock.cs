@@ -209,7 +209,7 @@ public class CharacterImageScrollBlock
 		// make block
 		RectTransform rect = RectForCharacters(characters.Length, new Vector2(0.5f, 0.5f), name);
 		// worldPositionStays false keeps the copy's layout relative to the main block.
-		rect.SetParent((RectTransform)parentTransform, false);
+		rect.SetParent(parentTransform, false);
 		rect.anchoredPosition = anchoredPosition;
 
 		// add grid layout group (this handles the image positions)
@@ -229,10 +229,10 @@ public class CharacterImageScrollBlock
 	
 	private Image[] MakeCharacterImagesAll (CharacterAsset[] characters)
 	{
-		Image[] i = new Image[characters.Length];
+		Image[] images = new Image[characters.Length];
 
-		for (int j = 0  ;   j < characters.Length;   j++) { i[j] = MakeCharacterImage(characters[j], ":" + j); }
-		return i;
+		for (int j = 0  ;   j < characters.Length;   j++) { images[j] = MakeCharacterImage(characters[j], ":" + j); }
+		return images;
 	}
 
 	private Image MakeCharacterImage (CharacterAsset character, string nameAddition = "")
