@@ -203,7 +203,7 @@ public class SceneJobTests
         using var run = new HostRun();
         var commands = new[] { "wait 1", "click Play", "wait 5", "tap left", "wait 0.3", "tap right", "wait 0.33" }
             .Concat(Enumerable.Range(0, 150).SelectMany(i => new[] { i % 2 == 0 ? "tap right" : "tap left", "wait 0.22" }))
-            .Concat(new[] { "wait 10", "click Share", "wait 1", "quit" });
+            .Concat(new[] { "wait 16", "click Share", "wait 1", "quit" });
         string output = run.Run(commands.ToArray());
 
         string points = Regex.Match(output, @"GameOver \{.*points=(\d+)\}").Groups[1].Value;
